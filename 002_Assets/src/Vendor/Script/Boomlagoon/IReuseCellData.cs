@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public interface IReuseCellData {
+	int Index
+	{
+		get; set;
+	}
+	
+}
