@@ -1,5 +1,3 @@
-using Common.Network.Service.InGame;
-using GameMessage;
 using LitJson;
 using System.Collections;
 using System.Collections.Generic;

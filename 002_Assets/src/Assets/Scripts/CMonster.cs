@@ -1336,9 +1336,9 @@ public class CMonster : CCharacter {
 				{
 					m_bMove = true;
 				}
-				if ( m_mon.Type == "B" && !m_trnfHpBar.gameObject.activeSelf ) // 보스
+				if ( m_mon.Type == "B" && !m_trnfHpBarBoss.gameObject.activeSelf ) // 보스
 				{
-					m_trnfHpBar.gameObject.SetActive(true);
+					m_trnfHpBarBoss.gameObject.SetActive(true);
 				}
 			}
 			

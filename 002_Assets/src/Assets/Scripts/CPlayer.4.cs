@@ -171,7 +171,7 @@ public partial class CPlayer : CCharacter
 				
 				UIButton btnImg = m_charImgList[i].GetComponent<UIButton>();
 				UILabel lblClTim = m_charImgList[i].Find("Label").GetComponent<UILabel>();
-				UISprite imgCltim = m_charImgList[i].Find("BackgroundOff").GetComponent<UISprite>();
+				UISprite imgCltim = m_charImgList[i].Find("Cover").GetComponent<UISprite>();
 				if (!btnImg.isEnabled)
 				{
 					btnImg.isEnabled = true;

@@ -648,7 +648,7 @@ public partial class CGameProxy : MonoBehaviour
 				lbl.text = "Connection Lost. Reconnect?";
 		
 				tHudAlert.Find ("Button230").gameObject.SetActive (false);
-				if (Application.loadedLevelName == "intro") {
+				if (Application.loadedLevelName == "Intro") {
 						tHudAlert.Find ("ButtonNo").gameObject.SetActive (true);
 						UIButton btn = tHudAlert.Find ("ButtonNo").GetComponent<UIButton> ();
 						EventDelegate.Add (btn.onClick, QuitApplication);

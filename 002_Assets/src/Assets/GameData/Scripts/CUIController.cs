@@ -1444,7 +1444,7 @@ public class CUIController : MonoBehaviour
 			yield return new WaitForSeconds(0.02f);
 		}
 		
-		StartCoroutine("AfterSelectRewardItem", dropItemVO);
+		StartCoroutine("AfterSelectRewardItem");
 		
 		Transform trnfItem = m_trnfRwdSprt.Find("Item" + m_nSelRewd);
 

@@ -423,7 +423,7 @@ public partial class CGameProxy : UnityEngine.MonoBehaviour
 			if (m_verList[i].IndexOf (sNm) > -1)
 			{
                 string[] sArr = m_verList[i].Split('\u0002');
-				string strUrl = "http://asset.dl.gamestudio.example/live/allstars/100/" + sArr[0] + sArr[1];
+				string strUrl = "http://asset.dl.example/live/allstars/100/" + sArr[0] + sArr[1];
                 AssetBundleRef abRef;
 
                 if (m_dictAssetBundleRefs.TryGetValue(strUrl, out abRef))

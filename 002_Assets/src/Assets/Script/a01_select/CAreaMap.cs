@@ -3,7 +3,6 @@ using System.Net;
 using System.Collections;
 using System.Collections.Generic;
 using LitJson;
-using SolnoNex.Network;
 using UnityEngine;
 using System.Linq;
 using System.Security.Cryptography;

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-#if UNITY_IOS
 
 public enum SKError {
 	Unknown							= 0,
@@ -10,4 +9,3 @@ public enum SKError {
 	PaymentNotAllowed 				= 4,
 	StoreProductNotAvailable		= 5,
 };
-#endif

@@ -857,7 +857,7 @@ public class CMainController : MonoBehaviour {
 	{
 		CGameProxy.Instance.Mobblo.Params("obj", "MainController");
 		CGameProxy.Instance.Mobblo.Params("method", "MobbloHide");
-		CGameProxy.Instance.Mobblo.ShowMobblo();
+		CGameProxy.Instance.Mobblo.ShowTelmelin();
 	}
 
 	public void MobbloHide(string sKey)

@@ -3,11 +3,7 @@ using System;
 using System.Security.Cryptography;
 using System.Collections.Generic;
 
-using Rennotia.Common;
-using Rennotia.Entity;
 using LitJson;
-using Google.Marshal;
-using MobbloSecureNetworkProtocol;
 
 public partial class CGameProxy : MonoBehaviour
 {
@@ -392,7 +388,7 @@ public partial class CGameProxy : MonoBehaviour
 
 		for( int i = 0; i < m_verList.Count; i++ ) {
 			string[] _sVers = m_verList[ i ].Split( '\u0002' );
-			Unload( "http://asset.download.example/live/allstars/100/" + _sVers[ 0 ], int.Parse( _sVers[ 1 ] ), true );
+			Unload( "http://asset.dl.example/live/allstars/100/" + _sVers[ 0 ], int.Parse( _sVers[ 1 ] ), true );
 		}
 
 		if( m_dictAssetBundleRefs != null ) {

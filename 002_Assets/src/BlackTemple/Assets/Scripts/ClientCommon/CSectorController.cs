@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;   
-using Mobblo.Proto.Free;
 using System.Collections.Generic;
 
 public class CSectorController : MonoBehaviour 

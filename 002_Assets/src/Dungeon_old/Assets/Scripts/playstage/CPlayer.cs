@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using LitJson;
-using SolnoNex.Json;
 
 /// <summary>
 /// 플레이어를 플레이어답게 하라

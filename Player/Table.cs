@@ -1,0 +1,150 @@
+// The Player's table of what the game's scenes, Resources prefabs and bundle assets hold, and which events an
+// animation clip fires, read from table/*.txt (derived from the code's own look-ups; the scenes themselves are not
+// written). Sections: [scene NAME], [prefab NAME], [asset BUNDLE NAME] (NAME may end with *), [clips].
+// Object lines: PATH | item | item …, PATH from a root in a scene and from the prefab's root ("." is the root) in a
+// prefab or asset; an item is "tag TAG", "off" (inactive), "at X Y Z" (position), "text TEXT" (label text) or the
+// type names of its components. Clip lines: PARAMETER VALUE | SECONDS | EVENT EVENT(ARG) …, VALUE * for any but 0.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+
+public static class Table
+{
+	static Dictionary<string, List<string>> s_dictSection = new Dictionary<string, List<string>>();
+
+	public static void Load(string sDir)
+	{
+		s_dictSection.Clear();
+		foreach(string sFile in Directory.GetFiles(sDir, "*.txt"))
+		{
+			List<string> lstLine = null;
+			foreach(string sRaw in File.ReadAllLines(sFile))
+			{
+				string sLine = sRaw.Trim();
+				if(sLine.Length == 0 || sLine.StartsWith("#")) continue;
+				if(sLine.StartsWith("[") && sLine.EndsWith("]"))
+				{
+					string sKey = sLine.Substring(1, sLine.Length - 2);
+					if(!s_dictSection.TryGetValue(sKey, out lstLine)) s_dictSection[sKey] = lstLine = new List<string>();
+				}
+				else lstLine.Add(sLine);
+			}
+		}
+
+		Engine.Scene = sName => Build(Section("scene " + sName), null);
+		Engine.Asset = (sName, type) => Make(Section("prefab " + sName), sName);
+		Engine.BundleAsset = (sBundle, sName, type) => Make(Asset(sBundle, sName), sName);
+		Engine.ClipFor = ClipFor;
+	}
+
+	static List<string> Section(string sKey)
+	{
+		List<string> lst;
+		return s_dictSection.TryGetValue(sKey, out lst) ? lst : null;
+	}
+
+	static List<string> Asset(string sBundle, string sName)
+	{
+		foreach(KeyValuePair<string, List<string>> kv in s_dictSection)
+		{
+			string[] arr = kv.Key.Split(new char[] { ' ' }, 3);
+			if(arr[0] != "asset" || arr.Length < 3 || !sBundle.Contains(arr[1])) continue;
+			if(arr[2] == sName || (arr[2].EndsWith("*") && sName.StartsWith(arr[2].TrimEnd('*')))) return kv.Value;
+		}
+		return null;
+	}
+
+	static UnityEngine.Object Make(List<string> lstLine, string sName)
+	{
+		if(lstLine == null) return null;
+		GameObject go = new GameObject(sName.Substring(sName.LastIndexOf('/') + 1));
+		Build(lstLine, go);
+		return go;
+	}
+
+	/// <summary>Makes the lines' objects under the root (or as scene roots), their components, tags and places; "off" ones last.</summary>
+	static void Build(List<string> lstLine, GameObject goRoot)
+	{
+		if(lstLine == null) return;
+		List<GameObject> lstOff = new List<GameObject>();
+		foreach(string sLine in lstLine)
+		{
+			string[] arrItem = sLine.Split('|');
+			GameObject go = Path(goRoot, arrItem[0].Trim());
+			for(int i = 1; i < arrItem.Length; i++)
+			{
+				string sItem = arrItem[i].Trim();
+				if(sItem == "off") lstOff.Add(go);
+				else if(sItem.StartsWith("tag ")) go.tag = sItem.Substring(4);
+				else if(sItem.StartsWith("text ")) go.GetComponent<UILabel>().text = sItem.Substring(5);
+				else if(sItem.StartsWith("at "))
+				{
+					float[] arr = Array.ConvertAll(sItem.Substring(3).Split(' '), s => float.Parse(s, CultureInfo.InvariantCulture));
+					go.transform.position = new Vector3(arr[0], arr[1], arr[2]);
+				}
+				else foreach(string sType in sItem.Split(' ')) go.AddComponent(TypeOf(sType));
+			}
+		}
+		foreach(GameObject go in lstOff) go.SetActive(false);
+	}
+
+	/// <summary>The object at the path, made with its parents where missing.</summary>
+	static GameObject Path(GameObject goRoot, string sPath)
+	{
+		if(sPath == ".") return goRoot;
+		Transform t = goRoot != null ? goRoot.transform : null;
+		foreach(string sName in sPath.Split('/'))
+		{
+			Transform c = null;
+			if(t != null)
+			{
+				for(int i = 0; i < t.childCount && c == null; i++) if(t.GetChild(i).name == sName) c = t.GetChild(i);
+			}
+			else
+			{
+				foreach(GameObject go in Engine.Roots()) if(go.name == sName && c == null) c = go.transform;
+			}
+			if(c == null)
+			{
+				c = new GameObject(sName).transform;
+				if(t != null) c.parent = t;
+			}
+			t = c;
+		}
+		return t.gameObject;
+	}
+
+	static Type TypeOf(string sName)
+	{
+		Type type = typeof(MonoBehaviour).Assembly.GetType(sName) ?? typeof(MonoBehaviour).Assembly.GetType("UnityEngine." + sName);
+		if(type == null) throw new InvalidDataException("The table names an unknown component: " + sName);
+		return type;
+	}
+
+	/// <summary>The clip a state parameter's value starts: its length and the events it fires, from [clips].</summary>
+	static Engine.Clip ClipFor(Animator anim, string sParam, int nValue)
+	{
+		foreach(string sLine in Section("clips") ?? new List<string>())
+		{
+			string[] arrItem = sLine.Split('|');
+			string[] arrKey = arrItem[0].Trim().Split(' ');
+			if(arrKey[0] != sParam || (arrKey[1] == "*" ? nValue == 0 : arrKey[1] != nValue.ToString())) continue;
+
+			Engine.Clip clip = new Engine.Clip();
+			clip.sState = "Base Layer." + sParam;
+			clip.fLength = float.Parse(arrItem[1].Trim(), CultureInfo.InvariantCulture);
+			foreach(string sEvt in arrItem[2].Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				int n = sEvt.IndexOf('(');
+				object arg = n < 0 ? null : sEvt.Substring(n + 1, sEvt.Length - n - 2);
+				int nArg;
+				if(arg != null && int.TryParse((string)arg, out nArg)) arg = nArg;
+				clip.lstEvent.Add(new KeyValuePair<string, object>(n < 0 ? sEvt : sEvt.Substring(0, n), arg));
+			}
+			return clip;
+		}
+		return null;
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for NGUI's TweenScale: changes the object's local scale from `from` to `to`.
+using UnityEngine;
+
+[SceneHeld]
+public class TweenScale : UITweener
+{
+	public Vector3 from = Vector3.one;
+	public Vector3 to = Vector3.one;
+
+	protected override void OnUpdate(float factor)
+	{
+		transform.localScale = from + (to - from) * factor;
+	}
+}

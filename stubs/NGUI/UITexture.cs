@@ -1,0 +1,8 @@
+// Stand-in for NGUI's UITexture: keeps its texture; nothing is drawn.
+using UnityEngine;
+
+[SceneHeld]
+public class UITexture : UIWidget
+{
+	public Texture mainTexture;
+}

@@ -1,0 +1,104 @@
+// Stand-in for UnityEngine.Animator: keeps its parameters. A parameter set to a value that starts a state (the host's
+// Engine.ClipFor says which, and what the clip fires) plays that clip: after its length it sends the clip's events to its
+// object (OnAttack, OnAnimationEnd("atk") …), looping while the value holds if the clip loops. When a clip ends or its
+// value is left, the latest other parameter still starting an unfinished clip plays.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Animator : Behaviour
+	{
+		Dictionary<string, float> m_dictParam = new Dictionary<string, float>();
+		List<string> m_lstOrder = new List<string>();
+		HashSet<string> m_setDone = new HashSet<string>();
+		Engine.Clip m_clip;
+		string m_sParam;
+		float m_fVal;
+		float m_fTime;
+
+		public float speed = 1f;
+
+		public static int StringToHash(string name)
+		{
+			unchecked {
+				int h = (int)2166136261;
+				foreach (char c in name) h = (h ^ c) * 16777619;
+				return h;
+			}
+		}
+
+		public void SetBool(string name, bool value) { Set(name, value ? 1f : 0f); }
+		public void SetInteger(string name, int value) { Set(name, value); }
+		public void SetFloat(string name, float value) { Set(name, value); }
+		public void SetTrigger(string name) { Set(name, 1f); }
+		public bool GetBool(string name) { return Get(name) != 0f; }
+		public int GetInteger(string name) { return (int)Get(name); }
+		public float GetFloat(string name) { return Get(name); }
+
+		float Get(string name) { return m_dictParam.TryGetValue(name, out float f) ? f : 0f; }
+
+		void Set(string name, float value)
+		{
+			if (m_dictParam.TryGetValue(name, out float fOld) && fOld == value) return;
+			m_dictParam[name] = value;
+			m_lstOrder.Remove(name);
+			m_lstOrder.Add(name);
+			m_setDone.Remove(name);
+			Engine.Clip clip = Engine.ClipFor != null ? Engine.ClipFor(this, name, (int)value) : null;
+			if (clip != null) Play(clip, name, value);
+		}
+
+		void Play(Engine.Clip clip, string name, float value)
+		{
+			m_clip = clip;
+			m_sParam = name;
+			m_fVal = value;
+			m_fTime = 0f;
+		}
+
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			string sState = m_clip != null ? m_clip.sState : "Base Layer.Idle";
+			float fLen = m_clip != null && m_clip.fLength > 0f ? m_clip.fLength : 1f;
+			return new AnimatorStateInfo { m_sName = sState, nameHash = StringToHash(sState), normalizedTime = m_fTime / fLen, length = fLen };
+		}
+
+		internal override void EngineUpdate()
+		{
+			if (!enabled) return;
+			if (m_clip != null && Get(m_sParam) != m_fVal) m_clip = null;
+			if (m_clip == null && Engine.ClipFor != null)
+				for (int i = m_lstOrder.Count - 1; i >= 0 && m_clip == null; i--) {
+					string s = m_lstOrder[i];
+					if (m_setDone.Contains(s)) continue;
+					Engine.Clip clip = Engine.ClipFor(this, s, (int)Get(s));
+					if (clip != null) Play(clip, s, Get(s));
+				}
+			if (m_clip == null) return;
+			m_fTime += Time.deltaTime * speed;
+			if (m_fTime < m_clip.fLength) return;
+			Engine.Clip clipNow = m_clip;
+			if (clipNow.bLoop) m_fTime = 0f;
+			else {
+				m_clip = null;
+				m_setDone.Add(m_sParam);
+			}
+			foreach (KeyValuePair<string, object> ev in clipNow.lstEvent) {
+				if (!Alive(this) || !gameObject.activeInHierarchy) return;
+				if (ev.Value == null) gameObject.SendMessage(ev.Key, SendMessageOptions.DontRequireReceiver);
+				else gameObject.SendMessage(ev.Key, ev.Value, SendMessageOptions.DontRequireReceiver);
+			}
+		}
+	}
+
+	public struct AnimatorStateInfo
+	{
+		internal string m_sName;
+
+		public int nameHash;
+		public float normalizedTime;
+		public float length;
+
+		public bool IsName(string name) { return name == m_sName || m_sName.EndsWith("." + name); }
+	}
+}

@@ -1,0 +1,66 @@
+// Stand-in engine's host side (not Unity's): what the Player calls to run the game's scripts without Unity.
+// Hooks the host sets: Scene(name) builds a level's root objects (new GameObject, AddComponent …; they wake once it returns);
+// Asset(name, type) gives a Resources asset and BundleAsset(bundle, name, type) an asset of a bundle (objects made inside
+// these two are prefabs, outside the scene; null gives a blank placeholder); ClipFor(animator, parameter, value) tells what
+// the clip a state parameter starts fires (null: nothing). Frames: LoadScene(name) swaps the level now; Step() runs one frame
+// of DeltaTime game seconds; Run(s) runs frames for s seconds. Input: Touch(point) or Tap(collider) for the next frame.
+// Roots() lists the scene's root objects; QuitCalled tells Application.Quit was called.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public static class Engine
+	{
+		/// <summary>What a state's clip does: after fLength seconds (at animator speed 1) it sends its events in order, then loops while the state holds if bLoop.</summary>
+		public class Clip
+		{
+			public string sState = "Base Layer.Idle";
+			public float fLength = 0.3f;
+			public bool bLoop;
+			public List<KeyValuePair<string, object>> lstEvent = new List<KeyValuePair<string, object>>();
+		}
+
+		public static Action<string> Scene;
+		public static Func<string, Type, Object> Asset;
+		public static Func<string, string, Type, Object> BundleAsset;
+		public static Func<Animator, string, int, Clip> ClipFor;
+
+		public static float DeltaTime = 1f / 30f;
+		public static bool QuitCalled;
+
+		public static void LoadScene(string name) { PlayerLoop.SwapLevel(name); }
+
+		public static void Step() { PlayerLoop.Step(); }
+
+		public static void Run(float seconds)
+		{
+			for (float t = 0f; t < seconds - DeltaTime * 0.5f; t += DeltaTime) PlayerLoop.Step();
+		}
+
+		/// <summary>A one-finger touch at the screen point during the next frame (touchCount 1, mouse button down and up).</summary>
+		public static void Touch(Vector3 screenPoint) { Input.s_v3Next = screenPoint; Input.s_bNext = true; }
+
+		/// <summary>A touch at the collider's screen point for the next frame; that frame, rays from the screen hit it at its position.</summary>
+		public static void Tap(Collider collider)
+		{
+			Camera cam = Physics.CameraOf(collider);
+			Touch(cam != null ? cam.WorldToScreenPoint(collider.transform.position) : Vector3.zero);
+			Physics.s_colNext = collider;
+		}
+
+		public static List<GameObject> Roots()
+		{
+			return PlayerLoop.s_lstRoot.ConvertAll(t => t.gameObject);
+		}
+
+		/// <summary>A prefab object outside the scene, for the host's asset tables.</summary>
+		public static GameObject NewAsset(string name) { return new GameObject(name, true); }
+
+		/// <summary>From now on Find under the transform gives only children that exist.</summary>
+		public static void MarkComplete(Transform t) { t.m_bComplete = true; }
+
+		/// <summary>Runs an action at the start of the next frame.</summary>
+		public static void Later(Action action) { PlayerLoop.s_lstLater.Add(action); }
+	}
+}

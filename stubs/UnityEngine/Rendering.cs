@@ -1,0 +1,92 @@
+// Stand-in for UnityEngine's renderers, materials, shaders and textures: values are kept, nothing is drawn.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Texture : Object
+	{
+		public int width;
+		public int height;
+	}
+
+	public class Texture2D : Texture
+	{
+		public Texture2D(int width, int height)
+		{
+			this.width = width;
+			this.height = height;
+		}
+
+		/// <summary>Keeps the image bytes; the size is not read from them.</summary>
+		public bool LoadImage(byte[] data) { m_arrData = data; return true; }
+
+		internal byte[] m_arrData;
+	}
+
+	public class Shader : Object
+	{
+		static Dictionary<string, Shader> s_dict = new Dictionary<string, Shader>();
+
+		/// <summary>The shader of that name (one object per name).</summary>
+		public static Shader Find(string name)
+		{
+			if (!s_dict.TryGetValue(name, out Shader sh)) s_dict[name] = sh = new Shader { m_sName = name };
+			return sh;
+		}
+	}
+
+	public class Material : Object
+	{
+		Dictionary<string, Color> m_dictColor = new Dictionary<string, Color> { { "_Color", Color.white } };
+
+		public Shader shader = Shader.Find("Diffuse");
+		public Texture mainTexture;
+		public int renderQueue = 2000;
+
+		public Material(Shader shader) { this.shader = shader; }
+		public Material(Material source) : this(source.shader) { mainTexture = source.mainTexture; m_dictColor = new Dictionary<string, Color>(source.m_dictColor); }
+
+		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+
+		/// <summary>Every material here has a main colour.</summary>
+		public bool HasProperty(string propertyName) { return propertyName == "_Color" || m_dictColor.ContainsKey(propertyName); }
+		public Color GetColor(string propertyName) { return m_dictColor.TryGetValue(propertyName, out Color c) ? c : Color.black; }
+		public void SetColor(string propertyName, Color color) { m_dictColor[propertyName] = color; }
+
+		internal override Object CloneAsset() { return new Material(this) { m_sName = m_sName }; }
+	}
+
+	public class Renderer : Component
+	{
+		Material[] m_arrMat;
+
+		public bool enabled = true;
+
+		/// <summary>The renderer's own material (made on first use, as Unity does).</summary>
+		public Material material
+		{
+			get { return materials[0]; }
+			set { materials = new[] { value }; }
+		}
+
+		public Material[] materials
+		{
+			get
+			{
+				if (m_arrMat == null) m_arrMat = new[] { new Material(Shader.Find("Diffuse")) { m_sName = name } };
+				return m_arrMat;
+			}
+			set { m_arrMat = value; }
+		}
+
+		public Material sharedMaterial { get { return material; } set { material = value; } }
+	}
+
+	public class MeshRenderer : Renderer
+	{
+	}
+
+	public class SkinnedMeshRenderer : Renderer
+	{
+	}
+}
