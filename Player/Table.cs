@@ -2,12 +2,15 @@
 // animation clip fires, read from table/*.txt (derived from the code's own look-ups; the scenes themselves are not
 // written). Sections: [scene NAME], [prefab NAME], [asset BUNDLE NAME] (NAME may end with *), [clips].
 // Object lines: PATH | item | item …, PATH from a root in a scene and from the prefab's root ("." is the root) in a
-// prefab or asset; an item is "tag TAG", "off" (inactive), "at X Y Z" (position), "text TEXT" (label text) or the
+// prefab or asset; an item is "tag TAG", "off" (inactive), "at X Y Z" (position), "text TEXT" (label text),
+// "Type.field=VALUE" (a component's setting, e.g. UIToggle.group=1), "LIST METHOD" (the editor's wiring: a widget's
+// event list, e.g. onClick, calls METHOD of the script above it, or on an earlier scene root, that has it) or the
 // type names of its components. Clip lines: PARAMETER VALUE | SECONDS | EVENT EVENT(ARG) …, VALUE * for any but 0.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 
 public static class Table
@@ -84,10 +87,41 @@ public static class Table
 					float[] arr = Array.ConvertAll(sItem.Substring(3).Split(' '), s => float.Parse(s, CultureInfo.InvariantCulture));
 					go.transform.position = new Vector3(arr[0], arr[1], arr[2]);
 				}
+				else if(sItem.Contains("=")) Set(go, sItem);
+				else if(sItem.StartsWith("on") && sItem.Contains(" ")) Wire(go, sItem.Split(' ')[0], sItem.Split(' ')[1]);
 				else foreach(string sType in sItem.Split(' ')) go.AddComponent(TypeOf(sType));
 			}
 		}
 		foreach(GameObject go in lstOff) go.SetActive(false);
+	}
+
+	/// <summary>"Type.field=VALUE": sets a field of the object's component of that type.</summary>
+	static void Set(GameObject go, string sItem)
+	{
+		int nDot = sItem.IndexOf('.'), nEq = sItem.IndexOf('=');
+		Component c = go.GetComponent(TypeOf(sItem.Substring(0, nDot)));
+		FieldInfo f = c.GetType().GetField(sItem.Substring(nDot + 1, nEq - nDot - 1));
+		f.SetValue(c, Convert.ChangeType(sItem.Substring(nEq + 1), f.FieldType, CultureInfo.InvariantCulture));
+	}
+
+	/// <summary>Adds to the object's event list (a List&lt;EventDelegate&gt; field of one of its components) the script's method, as the editor wires it.</summary>
+	static void Wire(GameObject go, string sList, string sMethod)
+	{
+		List<Transform> lstAt = new List<Transform>();
+		for(Transform t = go.transform; t != null; t = t.parent) lstAt.Add(t);
+		lstAt.AddRange(Engine.Roots().ConvertAll(g => g.transform));
+		MonoBehaviour target = null;
+		foreach(Transform t in lstAt)
+			foreach(MonoBehaviour mb in t.GetComponents<MonoBehaviour>())
+				if(target == null && mb.GetType().GetMethod(sMethod, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null) target = mb;
+		foreach(Component c in go.GetComponents<Component>())
+		{
+			FieldInfo f = c.GetType().GetField(sList);
+			if(target == null || f == null || f.FieldType != typeof(List<EventDelegate>)) continue;
+			((List<EventDelegate>)f.GetValue(c)).Add(new EventDelegate(target, sMethod));
+			return;
+		}
+		throw new InvalidDataException("The table wires " + sList + " " + sMethod + " to no list or script: " + go.name);
 	}
 
 	/// <summary>The object at the path, made with its parents where missing.</summary>

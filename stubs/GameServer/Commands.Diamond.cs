@@ -64,10 +64,7 @@ public partial class Commands
 						SetAcnt("MaxSlot", AcntInt("MaxSlot") + nCnt);
 					else if (nGdsNo != 31)
 					{
-						string[] use = T("usegoods").Find("Acnt", m_lnAcntNo, "GoodsNo", nGdsNo);
-						DateTime dtFrom = use == null ? DateTime.Now : DateTime.ParseExact(use[2], ServerState.TIME_FMT, CultureInfo.InvariantCulture);
-						use = use ?? T("usegoods").Add(m_lnAcntNo, nGdsNo, "", gds[2]);
-						T("usegoods").Set(use, "EndDate", (dtFrom > DateTime.Now ? dtFrom : DateTime.Now).AddHours(nCnt).ToString(ServerState.TIME_FMT));
+						ExtendUse(gds);
 						AddList(UseGoodsRows(), false);
 					}
 					break;

@@ -95,12 +95,12 @@ public class Portal
 	}
 
 	/// <summary>
-	/// Pays the open diamond transaction "no" from the paid cash: refused (result -1, no purchase number) while the cash is short,
+	/// Pays the open diamond-spend transaction "no" (never a bought-with-money one) from the paid cash: refused (result -1, no purchase number) while the cash is short,
 	/// e.g. while it is 0. nWings: play points the payment buys (BuyGamePlayPoint).
 	/// </summary>
 	string Pay(int nCash, int nWings)
 	{
-		string[] tran = m_state.Trans.Find("TranNo", P("no"), "Acnt", m_state.Get("AccountNo"), "Done", "N");
+		string[] tran = m_state.Trans.Find("TranNo", P("no"), "Acnt", m_state.Get("AccountNo"), "Kind", "U", "Done", "N");
 		int nHave = m_state.Int("Cash");
 		if (tran == null || nCash < 0 || nHave < nCash || nHave == 0)
 			return Json("-1", tran == null ? "No such transaction." : "Not enough cash.", new { purchase_no = "", trans_no = P("no"), cash = nHave.ToString() });

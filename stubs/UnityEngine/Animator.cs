@@ -32,8 +32,6 @@ namespace UnityEngine
 		public void SetFloat(string name, float value) { Set(name, value); }
 		public void SetTrigger(string name) { Set(name, 1f); }
 		public bool GetBool(string name) { return Get(name) != 0f; }
-		public int GetInteger(string name) { return (int)Get(name); }
-		public float GetFloat(string name) { return Get(name); }
 
 		float Get(string name) { return m_dictParam.TryGetValue(name, out float f) ? f : 0f; }
 

@@ -34,9 +34,5 @@ namespace UnityEngine
 				return s_sCache;
 			}
 		}
-
-		public static string persistentDataPath { get { return temporaryCachePath; } }
-		public static bool isEditor { get { return false; } }
-		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 	}
 }

@@ -12,8 +12,6 @@ namespace UnityEngine
 
 		public AudioClip clip;
 		public float volume = 1f;
-		public bool mute;
-		public bool loop;
 
 		/// <summary>Playing from Play until Stop or Pause (a clip here has no end).</summary>
 		public bool isPlaying { get { return m_bPlaying && clip != null; } }

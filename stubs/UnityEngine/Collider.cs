@@ -81,16 +81,6 @@ namespace UnityEngine
 		internal override Vector3 LocalHalf { get { return new Vector3(radius, radius, radius); } }
 	}
 
-	public class CapsuleCollider : Collider
-	{
-		public Vector3 center = Vector3.zero;
-		public float radius = 0.5f;
-		public float height = 2f;
-
-		internal override Vector3 LocalCenter { get { return center; } }
-		internal override Vector3 LocalHalf { get { return new Vector3(radius, Math.Max(radius, height / 2f), radius); } }
-	}
-
 	public class CharacterController : Collider
 	{
 		public Vector3 center = Vector3.zero;
@@ -104,17 +94,12 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity = Vector3.zero;
-		public float mass = 1f;
 		public bool isKinematic;
-		public bool useGravity = true;
 
-		/// <summary>Force (over one 0.02 s physics step of Unity's), Acceleration, Impulse or VelocityChange.</summary>
+		/// <summary>The velocity change of a body of mass 1: a force or acceleration acts over one 0.02 s physics step of Unity's.</summary>
 		public void AddForce(Vector3 force, ForceMode mode)
 		{
-			if (mode == ForceMode.Force) force = force / mass * 0.02f;
-			else if (mode == ForceMode.Acceleration) force = force * 0.02f;
-			else if (mode == ForceMode.Impulse) force = force / mass;
-			velocity += force;
+			velocity += mode == ForceMode.Force || mode == ForceMode.Acceleration ? force * 0.02f : force;
 		}
 
 		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }

@@ -6,10 +6,8 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Console.Error.WriteLine(message); }
-		public static void Log(object message, Object context) { Log(message); }
-		public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
-		public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
-		public static void LogException(Exception e) { Console.Error.WriteLine("Exception: " + e); }
+		internal static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
+		internal static void LogException(Exception e) { Console.Error.WriteLine("Exception: " + e); }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 	}
 }

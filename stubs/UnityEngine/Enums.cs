@@ -10,6 +10,4 @@ namespace UnityEngine
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
 	public enum KeyCode { None = 0, Escape = 27 }
-
-	public enum RuntimePlatform { Android = 11 }
 }

@@ -91,8 +91,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
 			return PlayerLoop.ActiveObjects().FindAll(go => go.m_sTag == tag).ToArray();

@@ -33,7 +33,7 @@ namespace UnityEngine
 		public static int touchCount { get { return s_nState == 1 ? 1 : 0; } }
 		public static Touch[] touches { get { return s_nState == 1 ? new[] { GetTouch(0) } : new Touch[0]; } }
 
-		public static Touch GetTouch(int index) { return new Touch { phase = TouchPhase.Began, position = s_v3Pos }; }
+		static Touch GetTouch(int index) { return new Touch { phase = TouchPhase.Began, position = s_v3Pos }; }
 
 		public static bool GetMouseButton(int button) { return s_nState == 1 && button == 0; }
 		public static bool GetMouseButtonDown(int button) { return s_nState == 1 && button == 0; }
@@ -47,6 +47,5 @@ namespace UnityEngine
 		public Vector2 position;
 		public Vector2 deltaPosition;
 		public float deltaTime;
-		public int fingerId;
 	}
 }

@@ -63,6 +63,5 @@ namespace UnityEngine
 
 		public bool isDone { get { return m_bDone; } }
 		public float progress { get { return m_bDone ? 1f : 0f; } }
-		public bool allowSceneActivation = true;
 	}
 }

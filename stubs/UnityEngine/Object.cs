@@ -19,8 +19,6 @@ namespace UnityEngine
 			set { m_sName = value; }
 		}
 
-		public int GetInstanceID() { return m_nId; }
-
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
 		internal static bool Alive(Object o) { return (object)o != null && !o.m_bDestroyed; }

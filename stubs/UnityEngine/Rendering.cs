@@ -78,8 +78,6 @@ namespace UnityEngine
 			}
 			set { m_arrMat = value; }
 		}
-
-		public Material sharedMaterial { get { return material; } set { material = value; } }
 	}
 
 	public class MeshRenderer : Renderer

@@ -10,7 +10,6 @@ namespace UnityEngine
 		public static float timeScale = 1f;
 		public static float time { get { return s_fTime; } }
 		public static float deltaTime { get { return Engine.DeltaTime * timeScale; } }
-		public static float fixedDeltaTime { get { return Engine.DeltaTime; } }
 		public static float realtimeSinceStartup { get { return s_fReal; } }
 		public static int frameCount { get { return s_nFrame; } }
 	}

@@ -57,8 +57,6 @@ namespace UnityEngine
 
 		static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-
 		public void LookAt(Vector3 worldPosition)
 		{
 			Vector3 d = worldPosition - position;
@@ -78,7 +76,7 @@ namespace UnityEngine
 
 		public void Translate(Vector3 translation, Space relativeTo)
 		{
-			position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
+			position += relativeTo == Space.Self ? rotation * translation : translation;
 		}
 
 		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
@@ -113,12 +111,6 @@ namespace UnityEngine
 		public int childCount { get { return m_lstChild.Count; } }
 
 		public Transform GetChild(int index) { return m_lstChild[index]; }
-
-		public bool IsChildOf(Transform p)
-		{
-			for (Transform t = this; t != null; t = t.m_trnfParent) if (t == p) return true;
-			return false;
-		}
 
 		/// <summary>The descendant at the path ("a/b/c"), active or not; an absent one is made empty (none if marked complete).</summary>
 		public Transform Find(string name)
