@@ -1,6 +1,6 @@
 // The Player's commands (wait, click, tap, send, type, show), run on the engine stand-in as the Unity player and
-// NGUI's UICamera would deliver them. Paths start at a root object; one that does not matches the first active
-// object whose path ends with it.
+// NGUI's UICamera would deliver them. Paths start at a root object (named, or by its tag, as "UI Root"); one that
+// does not matches the first active object whose path ends with it.
 using System;
 using System.Globalization;
 using System.IO;
@@ -19,7 +19,7 @@ public class Host
 	/// <summary>Gives the engine the table's scenes and assets and loads "Intro", as the Unity player does.</summary>
 	public void Start()
 	{
-		Table.Load(Path.Combine(AppContext.BaseDirectory, "table"));
+		SceneTable.Load(Path.Combine(AppContext.BaseDirectory, "table"));
 		Engine.LoadScene("Intro");
 		Engine.Step();
 	}
@@ -67,7 +67,7 @@ public class Host
 	/// <summary>send PATH METHOD [ARG] or type PATH TEXT: the longest leading words that name an object are the path.</summary>
 	void Send(string[] arrWord, bool bType)
 	{
-		for(int k = arrWord.Length - (bType ? 1 : 2); k > 0; k--)
+		for(int k = arrWord.Length - 1; k > 0; k--)
 		{
 			GameObject go = Find(string.Join(" ", arrWord, 0, k));
 			if(go == null) continue;
@@ -85,8 +85,9 @@ public class Host
 	static object Value(string s)
 	{
 		int n;
+		bool b;
 		if(s.Length == 0) return null;
-		return int.TryParse(s, out n) ? (object)n : s;
+		return int.TryParse(s, out n) ? (object)n : bool.TryParse(s, out b) ? (object)b : s;
 	}
 
 	/// <summary>The active object at the path from a root, else the first active one whose path ends with it.</summary>
@@ -95,11 +96,14 @@ public class Host
 		foreach(GameObject go in Engine.Roots())
 		{
 			if(!go.activeSelf) continue;
-			if(go.name == sPath) return go;
-			if(sPath.StartsWith(go.name + "/"))
+			foreach(string sName in new string[] { go.name, go.tag })
 			{
-				Transform t = Walk(go.transform, sPath.Substring(go.name.Length + 1));
-				if(t != null) return t.gameObject;
+				if(sName == sPath) return go;
+				if(sPath.StartsWith(sName + "/"))
+				{
+					Transform t = Walk(go.transform, sPath.Substring(sName.Length + 1));
+					if(t != null) return t.gameObject;
+				}
 			}
 		}
 		foreach(GameObject go in Engine.Roots())

@@ -9,6 +9,43 @@ public class StartTests
 		using(Play play = new Play())
 		{
 			Assert.Contains("Image Button", play.Do("wait 10", "show UI Root/Camera/Anchor/Panel"));
+
+			string sTop = play.Do("click BG", "wait 5", "show Account/Nickname", "show TopUI/Gold", "show TopUI/Diamond", "show TopUI/Wing");
+			Assert.Contains("Nickname \"Allstar\"", sTop);
+			Assert.Contains("Gold\n  Label \"" + int.Parse(play.Server.State.Get("Gold")).ToString("###,##0") + "\"", sTop);
+			Assert.Contains("Diamond\n  Label \"0\"", sTop);
+			Assert.Contains("Wing\n  Label \"" + play.Server.State.Get("Wing") + "/" + play.Server.State.Get("WingMax") + "\"", sTop);
+		}
+	}
+
+	[Fact]
+	public void ALostConnectionResendsOnYesAndRestartsOnNo()
+	{
+		using(Play play = new Play())
+		{
+			play.SignIn();
+			play.Server.Stop();
+			Assert.Contains("Connection Lost. Reconnect?", play.Do("wait 125", "show PanelAlert"));
+
+			play.Server = GameServer.Start(play.Url, play.Server.State);
+			Assert.DoesNotContain("Connection Lost", play.Do("click ButtonYes", "wait 1", "show"));
+
+			play.Server.Stop();
+			play.Do("wait 120");
+			play.Server = GameServer.Start(play.Url, play.Server.State);
+			Assert.Contains("Image Button", play.Do("click ButtonNo", "wait 10", "show"));
+		}
+	}
+
+	[Fact]
+	public void LoggingOutReturnsToIntroAndAsksToLogIn()
+	{
+		using(Play play = new Play())
+		{
+			play.SignIn();
+			string sIntro = play.Do("send UI Root MobbloLogout", "wait 5", "show");
+			Assert.Contains("Please login.", sIntro);
+			Assert.Contains("MobbloButton", sIntro);
 		}
 	}
 }

@@ -15,7 +15,7 @@ public partial class Commands
 	void OpenTran(string sKind)
 	{
 		string[] gds = T("goods").Find("GoodsNo", Attr("gds"));
-		if (gds == null || (sKind == "B") != (gds[3] == "C"))
+		if (gds == null || gds[3] != (sKind == "B" ? "C" : "D"))
 			throw new CommandError(-3, "no such goods");
 		long lnNo = m_state.NextNo();
 		m_state.Trans.Add(lnNo, m_lnAcntNo, gds[1], sKind, Attr("mxw"), "", "N");

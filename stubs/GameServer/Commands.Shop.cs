@@ -108,7 +108,7 @@ public partial class Commands
 	}
 
 	/// <summary>
-	/// itms (post numbers): each post's goods given and the post gone; one that does not fit stays, its code in the receipt
+	/// itms (post numbers): each post's goods given and the post gone (kept as expired, so post numbers are not used again); one that does not fit stays, its code in the receipt
 	/// (-11 hero slots, -14 social points, -15 crystals, -16 time zone tickets full) →
 	/// ACCT | diamonds | nRows | HERO… Z | nItem | ITEM… Z | newest post number | nPost | POST… Z | serverTime | "itemCd:cnt`…"
 	/// </summary>
@@ -123,7 +123,7 @@ public partial class Commands
 			int nRet = GiveItem(p.Int(post, "ItemCd"), p.Int(post, "Cnt"), heroes);
 			rcpt.Add(p.Get(post, "ItemCd") + ":" + (nRet < 0 ? nRet.ToString() : p.Get(post, "Cnt")));
 			if (nRet >= 0)
-				p.Rows.Remove(post);
+				p.Set(post, "Expire", Now());
 		}
 		m_rows.Add(AcctRow());
 		m_rows.Add(Acnt("Cash"));

@@ -16,11 +16,10 @@ namespace UnityEngine
 		{
 			get
 			{
-				foreach (GameObject go in PlayerLoop.ActiveObjects())
-					if (go.tag == "MainCamera") {
-						Camera cam = (Camera)PlayerLoop.GetComponent(go, typeof(Camera), false);
-						if (cam != null && cam.enabled) return cam;
-					}
+				foreach (GameObject go in PlayerLoop.Tagged("MainCamera")) {
+					Camera cam = (Camera)PlayerLoop.GetComponent(go, typeof(Camera), false);
+					if (cam != null && cam.enabled) return cam;
+				}
 				return null;
 			}
 		}

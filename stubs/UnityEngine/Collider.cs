@@ -35,13 +35,6 @@ namespace UnityEngine
 			max = c + h;
 		}
 
-		internal bool Overlaps(Collider o)
-		{
-			Box(out Vector3 a0, out Vector3 a1);
-			o.Box(out Vector3 b0, out Vector3 b1);
-			return a0.x <= b1.x && b0.x <= a1.x && a0.y <= b1.y && b0.y <= a1.y && a0.z <= b1.z && b0.z <= a1.z;
-		}
-
 		/// <summary>Distance along the ray to the box, or -1.</summary>
 		internal float Hit(Ray ray)
 		{

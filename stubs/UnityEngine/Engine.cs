@@ -3,8 +3,9 @@
 // Asset(name, type) gives a Resources asset and BundleAsset(bundle, name, type) an asset of a bundle (objects made inside
 // these two are prefabs, outside the scene; null gives a blank placeholder); ClipFor(animator, parameter, value) tells what
 // the clip a state parameter starts fires (null: nothing). Frames: LoadScene(name) swaps the level now; Step() runs one frame
-// of DeltaTime game seconds; Run(s) runs frames for s seconds. Input: Touch(point) or Tap(collider) for the next frame.
-// Roots() lists the scene's root objects; QuitCalled tells Application.Quit was called.
+// of DeltaTime game seconds; Run(s) runs frames for s seconds. Input: Touch(point) or Tap(collider): pressed in the next
+// frame, released in the one after. Roots() lists the scene's root objects; QuitCalled tells Application.Quit was called.
+// GetComponent adds an absent component only of the engine's types (namespace UnityEngine) or of types marked [SceneHeld].
 using System;
 using System.Collections.Generic;
 

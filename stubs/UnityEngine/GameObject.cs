@@ -32,6 +32,13 @@ namespace UnityEngine
 			m_trnf.m_go = this;
 			m_lstCmp.Add(m_trnf);
 			if (!bAsset) PlayerLoop.s_lstRoot.Add(m_trnf);
+			PlayerLoop.s_nVer++;
+		}
+
+		public override string name
+		{
+			get { return m_sName; }
+			set { m_sName = value; PlayerLoop.s_nVer++; }
 		}
 
 		public GameObject gameObject { get { return this; } }
@@ -40,7 +47,7 @@ namespace UnityEngine
 		public string tag
 		{
 			get { return m_sTag; }
-			set { m_sTag = value; }
+			set { m_sTag = value; PlayerLoop.s_nVer++; }
 		}
 
 		public bool CompareTag(string tag) { return m_sTag == tag; }
@@ -87,13 +94,13 @@ namespace UnityEngine
 
 		public static GameObject FindWithTag(string tag)
 		{
-			foreach (GameObject go in PlayerLoop.ActiveObjects()) if (go.m_sTag == tag) return go;
-			return null;
+			List<GameObject> lst = PlayerLoop.Tagged(tag);
+			return lst.Count > 0 ? lst[0] : null;
 		}
 
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
-			return PlayerLoop.ActiveObjects().FindAll(go => go.m_sTag == tag).ToArray();
+			return PlayerLoop.Tagged(tag).ToArray();
 		}
 	}
 }

@@ -85,13 +85,22 @@ namespace UnityEngine
 		internal static void CheckTriggers()
 		{
 			List<Collider> lst = Live();
+			int n = lst.Count;
+			Vector3[] arrMin = new Vector3[n], arrMax = new Vector3[n];
+			bool[] arrBody = new bool[n];
+			for (int i = 0; i < n; i++) {
+				lst[i].Box(out arrMin[i], out arrMax[i]);
+				arrBody[i] = HasBody(lst[i]);
+			}
 			HashSet<long> setNow = new HashSet<long>();
 			List<Collider[]> lstEnter = new List<Collider[]>();
-			for (int i = 0; i < lst.Count; i++)
-				for (int j = i + 1; j < lst.Count; j++) {
+			for (int i = 0; i < n; i++)
+				for (int j = i + 1; j < n; j++) {
 					Collider a = lst[i], b = lst[j];
-					if (!(a.isTrigger || b.isTrigger) || !(HasBody(a) || HasBody(b)) || a.gameObject == b.gameObject || Ignored(a, b)) continue;
-					if (!a.Overlaps(b)) continue;
+					if (!(a.isTrigger || b.isTrigger) || !(arrBody[i] || arrBody[j])) continue;
+					Vector3 a0 = arrMin[i], a1 = arrMax[i], b0 = arrMin[j], b1 = arrMax[j];
+					if (a0.x > b1.x || b0.x > a1.x || a0.y > b1.y || b0.y > a1.y || a0.z > b1.z || b0.z > a1.z) continue;
+					if (a.gameObject == b.gameObject || Ignored(a, b)) continue;
 					long nKey = Key(a, b);
 					setNow.Add(nKey);
 					if (!s_setTouch.Contains(nKey)) lstEnter.Add(new[] { a, b });

@@ -21,6 +21,12 @@ namespace UnityEngine
 		/// <summary>Above 0 while the host builds an asset: new objects are prefabs, outside the scene.</summary>
 		internal static int s_nAsset;
 		internal static string s_sLevel;
+		/// <summary>Bumped by every change of the scene's objects, names, tags or activity; the look-up index follows it.</summary>
+		internal static int s_nVer;
+		static int s_nIdxVer = -1;
+		static List<GameObject> s_lstActive;
+		static Dictionary<string, GameObject> s_dictName;
+		static Dictionary<string, List<GameObject>> s_dictTag;
 		internal static AsyncOperation s_opLevel;
 
 		const BindingFlags ALL = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
@@ -58,10 +64,8 @@ namespace UnityEngine
 		static MethodInfo Pick(Type t, string name, object arg, bool bArg)
 		{
 			List<MethodInfo> lst = Methods(t, name);
-			if (bArg) {
+			if (bArg)
 				foreach (MethodInfo mi in lst) if (mi.GetParameters().Length == 1 && Fits(arg, mi.GetParameters()[0].ParameterType)) return mi;
-				foreach (MethodInfo mi in lst) if (mi.GetParameters().Length == 1 && mi.GetParameters()[0].ParameterType.IsInstanceOfType(arg)) return mi;
-			}
 			return lst.Find(mi => mi.GetParameters().Length == 0);
 		}
 
@@ -78,9 +82,12 @@ namespace UnityEngine
 			}
 		}
 
+		static Dictionary<(Type, string), MethodInfo> s_dictMsg = new Dictionary<(Type, string), MethodInfo>();
+
+		/// <summary>A parameterless message (Awake, Update …) to a script that has it.</summary>
 		static object Message(MonoBehaviour mb, string name)
 		{
-			MethodInfo mi = Pick(mb.GetType(), name, null, false);
+			if (!s_dictMsg.TryGetValue((mb.GetType(), name), out MethodInfo mi)) s_dictMsg[(mb.GetType(), name)] = mi = Pick(mb.GetType(), name, null, false);
 			return mi == null ? null : Call(mb, mi, null);
 		}
 
@@ -146,6 +153,7 @@ namespace UnityEngine
 				change();
 				return;
 			}
+			s_nVer++;
 			List<GameObject> lst = new List<GameObject>();
 			Subtree(go.m_trnf, lst);
 			bool[] arrWas = lst.ConvertAll(g => g.activeInHierarchy).ToArray();
@@ -247,12 +255,28 @@ namespace UnityEngine
 
 		// ---------------------------------------------------------------- finding
 
-		/// <summary>Active objects of the scene, depth first from the roots.</summary>
+		/// <summary>Active objects of the scene, depth first from the roots (not to be changed by the caller).</summary>
 		internal static List<GameObject> ActiveObjects()
 		{
-			List<GameObject> lst = new List<GameObject>();
-			foreach (Transform t in s_lstRoot.ToArray()) AddActive(t, lst);
-			return lst;
+			if (s_nIdxVer == s_nVer) return s_lstActive;
+			s_nIdxVer = s_nVer;
+			s_lstActive = new List<GameObject>();
+			foreach (Transform t in s_lstRoot) AddActive(t, s_lstActive);
+			s_dictName = new Dictionary<string, GameObject>();
+			s_dictTag = new Dictionary<string, List<GameObject>>();
+			foreach (GameObject go in s_lstActive) {
+				s_dictName.TryAdd(go.m_sName, go);
+				if (!s_dictTag.TryGetValue(go.tag, out List<GameObject> lst)) s_dictTag[go.tag] = lst = new List<GameObject>();
+				lst.Add(go);
+			}
+			return s_lstActive;
+		}
+
+		/// <summary>Active objects with the tag (not to be changed by the caller).</summary>
+		internal static List<GameObject> Tagged(string tag)
+		{
+			ActiveObjects();
+			return s_dictTag.TryGetValue(tag, out List<GameObject> lst) ? lst : new List<GameObject>();
 		}
 
 		static void AddActive(Transform t, List<GameObject> lst)
@@ -268,14 +292,17 @@ namespace UnityEngine
 			foreach (GameObject go in ActiveObjects()) {
 				if (type.IsInstanceOfType(go)) lst.Add(go);
 				foreach (Component c in go.m_lstCmp)
-					if (type.IsInstanceOfType(c) && Object.Alive(c) && (!(c is Behaviour) || ((Behaviour)c).m_bEnabled)) lst.Add(c);
+					if (type.IsInstanceOfType(c) && Object.Alive(c)) lst.Add(c);
 			}
 			return lst;
 		}
 
 		internal static GameObject FindGameObject(string name)
 		{
-			if (name.IndexOf('/') < 0) return ActiveObjects().Find(go => go.m_sName == name);
+			if (name.IndexOf('/') < 0) {
+				ActiveObjects();
+				return s_dictName.TryGetValue(name, out GameObject go) ? go : null;
+			}
 			string[] arrSeg = name.TrimStart('/').Split('/');
 			foreach (Transform r in s_lstRoot.ToArray()) {
 				if (r.m_go.m_sName != arrSeg[0] || !r.m_go.m_bActive) continue;
@@ -382,6 +409,7 @@ namespace UnityEngine
 			t.localPosition = bPlace ? pos : goSrc.m_trnf.position;
 			t.localRotation = bPlace ? rot : goSrc.m_trnf.rotation;
 			EndDefer(lstOuter);
+			s_nVer++;
 			return map[original];
 		}
 
@@ -505,6 +533,7 @@ namespace UnityEngine
 			foreach (Transform t in go.m_trnf.m_lstChild.ToArray()) DestroyTree(t.m_go, false);
 			foreach (Component c in go.m_lstCmp) c.m_bDestroyed = true;
 			go.m_bDestroyed = true;
+			s_nVer++;
 			if (!bTop) return;
 			Transform p = go.m_trnf.m_trnfParent;
 			if (p != null) p.m_lstChild.Remove(go.m_trnf);
@@ -538,10 +567,7 @@ namespace UnityEngine
 					IEnumerator e = Message(mb, "Start") as IEnumerator;
 					if (e != null) StartCoroutine(mb, e, "Start");
 				}
-				else if (mb.m_bStarted) {
-					MethodInfo mi = Pick(mb.GetType(), name, null, false);
-					if (mi != null) Call(mb, mi, null);
-				}
+				else if (mb.m_bStarted) Message(mb, name);
 			}
 		}
 

@@ -29,6 +29,7 @@ public partial class CFreePlayer : CCharacter
 		int nCnt = int.Parse(sParam[1]);
 		
 		switch (sParam[0]) {
+			case "LargeGold":
 			case "SmallGold": 
 				m_nGold += nCnt;
 				ts = m_uiLblDropGold.transform.parent.Find ("Sprite").GetComponent<TweenScale>();
@@ -116,7 +117,7 @@ public partial class CFreePlayer : CCharacter
 				sTxt = "[FFA200]Bronze Key![-]";
 				break;
 		}
-		if (sMonType == "X") {
+		if (sMonType == "X" && ts != null) {
 			ts.ResetToBeginning();
 			ts.enabled = true;
 		}

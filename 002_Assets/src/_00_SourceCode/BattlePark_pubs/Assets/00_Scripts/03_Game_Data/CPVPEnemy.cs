@@ -558,7 +558,7 @@ public class CPVPEnemy : CCharacter {
 			else if ( m_heroVO.SkillType == "A" || m_heroVO.SkillType == "T" || m_heroVO.SkillType == "S" || m_heroVO.SkillType == "D" ) {
 				
 				GameObject gmObj = null;
-				if ( m_trgtMon == null || m_trgtMon.tag != "Monster" ) {
+				if ( m_trgtMon == null || m_trgtMon.tag != STR_TARGET ) {
 					gmObj = GetMinDistMonster();
 				}
 				else {
@@ -1998,7 +1998,7 @@ public class CPVPEnemy : CCharacter {
 			m_animator.SetInteger ( "SkillIdx", m_heroVO.SelectedSkillIndex );
 			m_bSkill = false;
 				
-			if ( m_trgtSkMon != null && m_trgtSkMon.tag == "Monster" ) {
+			if ( m_trgtSkMon != null && m_trgtSkMon.tag == STR_TARGET ) {
 				StartCoroutine ( "GoNext" );
 			}
 			else {

@@ -13,14 +13,16 @@ using System.IO;
 using System.Reflection;
 using UnityEngine;
 
-public static class Table
+public static class SceneTable
 {
 	static Dictionary<string, List<string>> s_dictSection = new Dictionary<string, List<string>>();
 
 	public static void Load(string sDir)
 	{
 		s_dictSection.Clear();
-		foreach(string sFile in Directory.GetFiles(sDir, "*.txt"))
+		string[] arrFile = Directory.GetFiles(sDir, "*.txt");
+		Array.Sort(arrFile, StringComparer.Ordinal);
+		foreach(string sFile in arrFile)
 		{
 			List<string> lstLine = null;
 			foreach(string sRaw in File.ReadAllLines(sFile))
@@ -72,6 +74,7 @@ public static class Table
 	{
 		if(lstLine == null) return;
 		List<GameObject> lstOff = new List<GameObject>();
+		List<KeyValuePair<GameObject, string>> lstWire = new List<KeyValuePair<GameObject, string>>();
 		foreach(string sLine in lstLine)
 		{
 			string[] arrItem = sLine.Split('|');
@@ -82,6 +85,8 @@ public static class Table
 				if(sItem == "off") lstOff.Add(go);
 				else if(sItem.StartsWith("tag ")) go.tag = sItem.Substring(4);
 				else if(sItem.StartsWith("text ")) go.GetComponent<UILabel>().text = sItem.Substring(5);
+				else if(sItem.StartsWith("onClick ") || sItem.StartsWith("onChange ")) lstWire.Add(new KeyValuePair<GameObject, string>(go, sItem));
+				else if(sItem.Contains("=")) Assign(go, sItem);
 				else if(sItem.StartsWith("at "))
 				{
 					float[] arr = Array.ConvertAll(sItem.Substring(3).Split(' '), s => float.Parse(s, CultureInfo.InvariantCulture));
@@ -92,7 +97,40 @@ public static class Table
 				else foreach(string sType in sItem.Split(' ')) go.AddComponent(TypeOf(sType));
 			}
 		}
+		foreach(KeyValuePair<GameObject, string> kv in lstWire) Wire(kv.Key, kv.Value, goRoot);
 		foreach(GameObject go in lstOff) go.SetActive(false);
+	}
+
+	/// <summary>Type.field=VALUE: a value the editor keeps on the object's component.</summary>
+	static void Assign(GameObject go, string sItem)
+	{
+		int nDot = sItem.IndexOf('.'), nEq = sItem.IndexOf('=');
+		Component c = go.GetComponent(TypeOf(sItem.Substring(0, nDot)));
+		string sMember = sItem.Substring(nDot + 1, nEq - nDot - 1);
+		System.Reflection.FieldInfo fi = c.GetType().GetField(sMember, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+		Type type = fi != null ? fi.FieldType : c.GetType().GetProperty(sMember).PropertyType;
+		object val = Convert.ChangeType(sItem.Substring(nEq + 1), type, CultureInfo.InvariantCulture);
+		if(fi != null) fi.SetValue(c, val);
+		else c.GetType().GetProperty(sMember).SetValue(c, val);
+	}
+
+	/// <summary>onClick/onChange METHOD: an event delegate to the first script of the scene (or prefab) with that method.</summary>
+	static void Wire(GameObject go, string sItem, GameObject goRoot)
+	{
+		string sMethod = sItem.Substring(sItem.IndexOf(' ') + 1);
+		foreach(GameObject goTop in goRoot != null ? new List<GameObject> { goRoot } : Engine.Roots())
+		{
+			foreach(MonoBehaviour mb in goTop.GetComponentsInChildren<MonoBehaviour>(true))
+			{
+				if(mb.GetType().GetMethod(sMethod, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) == null) continue;
+				EventDelegate del = new EventDelegate(mb, sMethod);
+				if(sItem.StartsWith("onChange ")) EventDelegate.Add(go.GetComponent<UIToggle>().onChange, del);
+				else if(go.GetComponents<UIButton>().Length > 0) EventDelegate.Add(go.GetComponent<UIButton>().onClick, del);
+				else EventDelegate.Add(go.GetComponent<UIEventTrigger>().onClick, del);
+				return;
+			}
+		}
+		throw new InvalidDataException("No script of the table's objects has " + sMethod);
 	}
 
 	/// <summary>"Type.field=VALUE": sets a field of the object's component of that type.</summary>
