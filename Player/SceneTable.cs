@@ -4,7 +4,7 @@
 // Object lines: PATH | item | item …, PATH from a root in a scene and from the prefab's root ("." is the root) in a
 // prefab or asset; an item is "tag TAG", "off" (inactive), "at X Y Z" (position), "text TEXT" (label text),
 // "Type.field=VALUE" (a component's setting, e.g. UIToggle.group=1), "LIST METHOD" (the editor's wiring: a widget's
-// event list, e.g. onClick, calls METHOD of the script above it, or on an earlier scene root, that has it) or the
+// event list, e.g. onClick, onChange, onFinished, calls METHOD of the first script of the scene or prefab that has it) or the
 // type names of its components. Clip lines: PARAMETER VALUE | SECONDS | EVENT EVENT(ARG) …, VALUE * for any but 0.
 using System;
 using System.Collections.Generic;
@@ -85,15 +85,13 @@ public static class SceneTable
 				if(sItem == "off") lstOff.Add(go);
 				else if(sItem.StartsWith("tag ")) go.tag = sItem.Substring(4);
 				else if(sItem.StartsWith("text ")) go.GetComponent<UILabel>().text = sItem.Substring(5);
-				else if(sItem.StartsWith("onClick ") || sItem.StartsWith("onChange ")) lstWire.Add(new KeyValuePair<GameObject, string>(go, sItem));
+				else if(sItem.StartsWith("on") && sItem.Contains(" ")) lstWire.Add(new KeyValuePair<GameObject, string>(go, sItem));
 				else if(sItem.Contains("=")) Assign(go, sItem);
 				else if(sItem.StartsWith("at "))
 				{
 					float[] arr = Array.ConvertAll(sItem.Substring(3).Split(' '), s => float.Parse(s, CultureInfo.InvariantCulture));
 					go.transform.position = new Vector3(arr[0], arr[1], arr[2]);
 				}
-				else if(sItem.Contains("=")) Set(go, sItem);
-				else if(sItem.StartsWith("on") && sItem.Contains(" ")) Wire(go, sItem.Split(' ')[0], sItem.Split(' ')[1]);
 				else foreach(string sType in sItem.Split(' ')) go.AddComponent(TypeOf(sType));
 			}
 		}
@@ -114,52 +112,25 @@ public static class SceneTable
 		else c.GetType().GetProperty(sMember).SetValue(c, val);
 	}
 
-	/// <summary>onClick/onChange METHOD: an event delegate to the first script of the scene (or prefab) with that method.</summary>
+	/// <summary>LIST METHOD (onClick, onChange, onFinished …): an event delegate in the object's list of that name to the first script of the scene (or prefab) with that method.</summary>
 	static void Wire(GameObject go, string sItem, GameObject goRoot)
 	{
-		string sMethod = sItem.Substring(sItem.IndexOf(' ') + 1);
+		string sList = sItem.Substring(0, sItem.IndexOf(' ')), sMethod = sItem.Substring(sItem.IndexOf(' ') + 1);
 		foreach(GameObject goTop in goRoot != null ? new List<GameObject> { goRoot } : Engine.Roots())
 		{
 			foreach(MonoBehaviour mb in goTop.GetComponentsInChildren<MonoBehaviour>(true))
 			{
-				if(mb.GetType().GetMethod(sMethod, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) == null) continue;
-				EventDelegate del = new EventDelegate(mb, sMethod);
-				if(sItem.StartsWith("onChange ")) EventDelegate.Add(go.GetComponent<UIToggle>().onChange, del);
-				else if(go.GetComponents<UIButton>().Length > 0) EventDelegate.Add(go.GetComponent<UIButton>().onClick, del);
-				else EventDelegate.Add(go.GetComponent<UIEventTrigger>().onClick, del);
-				return;
+				if(mb.GetType().GetMethod(sMethod, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) continue;
+				foreach(Component c in go.GetComponents<Component>())
+				{
+					FieldInfo fi = c.GetType().GetField(sList);
+					if(fi == null || fi.FieldType != typeof(List<EventDelegate>)) continue;
+					EventDelegate.Add((List<EventDelegate>)fi.GetValue(c), new EventDelegate(mb, sMethod));
+					return;
+				}
 			}
 		}
-		throw new InvalidDataException("No script of the table's objects has " + sMethod);
-	}
-
-	/// <summary>"Type.field=VALUE": sets a field of the object's component of that type.</summary>
-	static void Set(GameObject go, string sItem)
-	{
-		int nDot = sItem.IndexOf('.'), nEq = sItem.IndexOf('=');
-		Component c = go.GetComponent(TypeOf(sItem.Substring(0, nDot)));
-		FieldInfo f = c.GetType().GetField(sItem.Substring(nDot + 1, nEq - nDot - 1));
-		f.SetValue(c, Convert.ChangeType(sItem.Substring(nEq + 1), f.FieldType, CultureInfo.InvariantCulture));
-	}
-
-	/// <summary>Adds to the object's event list (a List&lt;EventDelegate&gt; field of one of its components) the script's method, as the editor wires it.</summary>
-	static void Wire(GameObject go, string sList, string sMethod)
-	{
-		List<Transform> lstAt = new List<Transform>();
-		for(Transform t = go.transform; t != null; t = t.parent) lstAt.Add(t);
-		lstAt.AddRange(Engine.Roots().ConvertAll(g => g.transform));
-		MonoBehaviour target = null;
-		foreach(Transform t in lstAt)
-			foreach(MonoBehaviour mb in t.GetComponents<MonoBehaviour>())
-				if(target == null && mb.GetType().GetMethod(sMethod, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null) target = mb;
-		foreach(Component c in go.GetComponents<Component>())
-		{
-			FieldInfo f = c.GetType().GetField(sList);
-			if(target == null || f == null || f.FieldType != typeof(List<EventDelegate>)) continue;
-			((List<EventDelegate>)f.GetValue(c)).Add(new EventDelegate(target, sMethod));
-			return;
-		}
-		throw new InvalidDataException("The table wires " + sList + " " + sMethod + " to no list or script: " + go.name);
+		throw new InvalidDataException("No " + sList + " list on " + go.name + " or no script of the table's objects has " + sMethod);
 	}
 
 	/// <summary>The object at the path, made with its parents where missing.</summary>
@@ -206,7 +177,9 @@ public static class SceneTable
 
 			Engine.Clip clip = new Engine.Clip();
 			clip.sState = "Base Layer." + sParam;
-			clip.fLength = float.Parse(arrItem[1].Trim(), CultureInfo.InvariantCulture);
+			string[] arrLen = arrItem[1].Trim().Split(' ');
+			clip.fLength = float.Parse(arrLen[0], CultureInfo.InvariantCulture);
+			clip.bLoop = arrLen.Length > 1 && arrLen[1] == "loop";
 			foreach(string sEvt in arrItem[2].Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
 			{
 				int n = sEvt.IndexOf('(');

@@ -19,6 +19,8 @@ public class LobbyTests
 				Assert.StartsWith(MAIN, play.Do("send " + arr[1] + " " + arr[2], "wait 1", "show " + MAIN));
 			}
 
+			Assert.Contains("Archer", play.Do("click Charc2", "wait 1", "show UI Root/PanelBg/Bg/Hero/Nm"));
+			Assert.StartsWith(MAIN, play.Do("send TeamController GoBack", "wait 1", "show " + MAIN));
 			Assert.StartsWith("PostBoxController", play.Do("send " + MAIN + " GoPost", "wait 1", "show PostBoxController"));
 			Assert.StartsWith("ShopController", play.Do("send PostBoxController GoShopWing", "wait 1", "show ShopController"));
 			Assert.StartsWith("PostBoxController", play.Do("send ShopController GoBack", "wait 1", "show PostBoxController"));

@@ -60,7 +60,7 @@ public partial class Commands
 	}
 
 	/// <summary>
-	/// acd, itms (arena boost item codes ":", charged in gold), dia (1: paid with a diamond through AddUseDiaTran 10102, no try spent):
+	/// acd, itms (arena boost item codes ":", charged in gold), dia (1: an entry paid with a diamond, AddUseDiaTran 10102 through the portal, instead of a try):
 	/// finds the opponent with a full deck nearest in score → serverTime | areaCd | opponent's accountNo (0: none) | ACCT | own PVPACCT | opponent's PVPACCT | nRows | TEAMHERO…
 	/// 1000 while the arena is closed (Sunday 17:30-18:30); -2 with no tries left.
 	/// </summary>
@@ -83,7 +83,14 @@ public partial class Commands
 			return;
 		}
 		int nApp = AppCount(pvp);
-		if (Attr("dia") != "1")
+		if (Attr("dia") == "1")
+		{
+			string[] tran = m_state.Trans.Rows.FirstOrDefault(r => r[1] == m_lnAcntNo.ToString() && r[2] == "10102" && r[5] != "" && r[6] == "Y");
+			if (tran == null)
+				throw new CommandError(-2, "Not enough Diamonds.");
+			m_state.Trans.Set(tran, "Done", "U");
+		}
+		else
 		{
 			if (nApp <= 0)
 				throw new CommandError(-2, "Not enough Arena Tickets.");

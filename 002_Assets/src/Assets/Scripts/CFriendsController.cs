@@ -555,14 +555,13 @@ public class CFriendsController : MonoBehaviour
 	public void AddFriend()
 	{
 		int idx = int.Parse (UIButton.current.transform.parent.name.Split (':')[1]);
-		List<CFriendVO> frndList = m_bFrnd ? m_frndList : m_frndList2;
 		
-		if (frndList [idx].AccountNo == CGameProxy.Instance.AccountNo)
+		if ((m_bFrnd ? m_frndList : m_frndList2) [idx].AccountNo == CGameProxy.Instance.AccountNo)
 		{
 			Alert("You cannot add yourself in the friends list.");
 			return;
 		}
-		CGameProxy.Instance.AddFriend( frndList [idx].AccountNo );
+		CGameProxy.Instance.AddFriend( (m_bFrnd ? m_frndList : m_frndList2) [idx].AccountNo );
 	}
 	
 	// 친구등록 응답 핸들러.
@@ -845,7 +844,7 @@ public class CFriendsController : MonoBehaviour
 	{
 		Debug.Log ("GoVisitGoVisitGoVisitGoVisit");
 
-		int idx = int.Parse (UIButton.current.transform.parent.name.Split (':')[1]);
+		int idx = int.Parse (UIButton.current.transform.parent.name.Split (':')[0]);
 		
 		// userId로 데이터를 가지고 온다.
 		CGameProxy.Instance.VisitedUserId = CGameProxy.Instance.GameFriendsList ["data"][idx]["muid"].ToString ();
