@@ -2,10 +2,12 @@
 // animation clip fires, read from table/*.txt (derived from the code's own look-ups; the scenes themselves are not
 // written). Sections: [scene NAME], [prefab NAME], [asset BUNDLE NAME] (NAME may end with *), [clips].
 // Object lines: PATH | item | item …, PATH from a root in a scene and from the prefab's root ("." is the root) in a
-// prefab or asset; an item is "tag TAG", "off" (inactive), "at X Y Z" (position), "text TEXT" (label text),
-// "Type.field=VALUE" (a component's setting, e.g. UIToggle.group=1), "LIST METHOD" (the editor's wiring: a widget's
-// event list, e.g. onClick, onChange, onFinished, calls METHOD of the first script of the scene or prefab that has it) or the
-// type names of its components. Clip lines: PARAMETER VALUE | SECONDS | EVENT EVENT(ARG) …, VALUE * for any but 0.
+// prefab or asset; an item is "tag TAG", "off" (inactive), "complete" (Find gives only the children the table lists),
+// "at X Y Z" (position), "text TEXT" (label text), "Type.field=VALUE" (a component's setting, e.g. UIToggle.group=1),
+// "LIST METHOD" (the editor's wiring: a widget's event list, e.g. onClick, onChange, onFinished, calls METHOD of the first
+// script of the scene or prefab that has it) or the type names of its components. Clip lines: PARAMETER VALUE | SECONDS
+// [loop] | EVENT EVENT(ARG) …, VALUE * for any but 0; an event fires at the clip's end, or at SECONDS in it if EVENT@SECONDS
+// (in order of time).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -83,6 +85,7 @@ public static class SceneTable
 			{
 				string sItem = arrItem[i].Trim();
 				if(sItem == "off") lstOff.Add(go);
+				else if(sItem == "complete") Engine.MarkComplete(go.transform);
 				else if(sItem.StartsWith("tag ")) go.tag = sItem.Substring(4);
 				else if(sItem.StartsWith("text ")) go.GetComponent<UILabel>().text = sItem.Substring(5);
 				else if(sItem.StartsWith("on") && sItem.Contains(" ")) lstWire.Add(new KeyValuePair<GameObject, string>(go, sItem));
@@ -180,8 +183,10 @@ public static class SceneTable
 			string[] arrLen = arrItem[1].Trim().Split(' ');
 			clip.fLength = float.Parse(arrLen[0], CultureInfo.InvariantCulture);
 			clip.bLoop = arrLen.Length > 1 && arrLen[1] == "loop";
-			foreach(string sEvt in arrItem[2].Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+			foreach(string sItem in arrItem[2].Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
 			{
+				string sEvt = sItem.Split('@')[0];
+				clip.lstAt.Add(sItem.Contains("@") ? float.Parse(sItem.Split('@')[1], CultureInfo.InvariantCulture) : clip.fLength);
 				int n = sEvt.IndexOf('(');
 				object arg = n < 0 ? null : sEvt.Substring(n + 1, sEvt.Length - n - 2);
 				int nArg;

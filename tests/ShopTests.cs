@@ -1,4 +1,5 @@
 // J25–J28: the shop "shop" (CShopController, StoreKit) and the post box "post" (CPostBoxController, PostBoxCell), through the Player against the server stand-in.
+using System.Threading;
 using Xunit;
 
 public class ShopTests
@@ -76,7 +77,7 @@ public class ShopTests
 		{
 			Assert.Contains("Dia \"₩3,000\"", play.Do("click Tab9", "show ShopItem:00013:91"));
 			Assert.Contains("not found: PanelAlert", Buy(play, "00013:91"));
-			Assert.Contains("Not allowed in unity player!!!", play.Log.ToString());
+			Assert.True(SpinWait.SpinUntil(() => play.Log.ToString().Contains("Not allowed in unity player!!!"), 5000));
 			Assert.Empty(play.Server.State.Trans.Rows);
 			Assert.Equal(0, play.Server.State.Cash);
 		}

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Animator: keeps its parameters. A parameter set to a value that starts a state (the host's
-// Engine.ClipFor says which, and what the clip fires) plays that clip: after its length it sends the clip's events to its
-// object (OnAttack, OnAnimationEnd("atk") …), looping while the value holds if the clip loops. When a clip ends or its
+// Engine.ClipFor says which, and what the clip fires) plays that clip: it sends the clip's events to its object at their
+// times, by default at its end (OnAttack, OnAnimationEnd("atk") …), looping while the value holds if the clip loops. When a clip ends or its
 // value is left, the latest other parameter still starting an unfinished clip plays.
 using System.Collections.Generic;
 
@@ -15,6 +15,7 @@ namespace UnityEngine
 		string m_sParam;
 		float m_fVal;
 		float m_fTime;
+		int m_nNext;
 
 		public float speed = 1f;
 
@@ -52,6 +53,7 @@ namespace UnityEngine
 			m_sParam = name;
 			m_fVal = value;
 			m_fTime = 0f;
+			m_nNext = 0;
 		}
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
@@ -74,14 +76,21 @@ namespace UnityEngine
 				}
 			if (m_clip == null) return;
 			m_fTime += Time.deltaTime * speed;
-			if (m_fTime < m_clip.fLength) return;
 			Engine.Clip clipNow = m_clip;
-			if (clipNow.bLoop) m_fTime = 0f;
-			else {
-				m_clip = null;
-				m_setDone.Add(m_sParam);
+			int nFrom = m_nNext, nTo = nFrom;
+			while (nTo < clipNow.lstEvent.Count && nTo < clipNow.lstAt.Count && clipNow.lstAt[nTo] <= m_fTime) nTo++;
+			m_nNext = nTo;
+			if (m_fTime >= clipNow.fLength) {
+				nTo = clipNow.lstEvent.Count;
+				m_nNext = 0;
+				if (clipNow.bLoop) m_fTime = 0f;
+				else {
+					m_clip = null;
+					m_setDone.Add(m_sParam);
+				}
 			}
-			foreach (KeyValuePair<string, object> ev in clipNow.lstEvent) {
+			for (int i = nFrom; i < nTo; i++) {
+				KeyValuePair<string, object> ev = clipNow.lstEvent[i];
 				if (!Alive(this) || !gameObject.activeInHierarchy) return;
 				if (ev.Value == null) gameObject.SendMessage(ev.Key, SendMessageOptions.DontRequireReceiver);
 				else gameObject.SendMessage(ev.Key, ev.Value, SendMessageOptions.DontRequireReceiver);

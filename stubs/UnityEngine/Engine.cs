@@ -5,7 +5,8 @@
 // the clip a state parameter starts fires (null: nothing). Frames: LoadScene(name) swaps the level now; Step() runs one frame
 // of DeltaTime game seconds; Run(s) runs frames for s seconds. Input: Touch(point) or Tap(collider): pressed in the next
 // frame, released in the one after. Roots() lists the scene's root objects; QuitCalled tells Application.Quit was called.
-// GetComponent adds an absent component only of the engine's types (namespace UnityEngine) or of types marked [SceneHeld].
+// GetComponent adds an absent component only of the engine's types (namespace UnityEngine; renderers never: they are art the table
+// gives) or of types marked [SceneHeld].
 using System;
 using System.Collections.Generic;
 
@@ -13,13 +14,14 @@ namespace UnityEngine
 {
 	public static class Engine
 	{
-		/// <summary>What a state's clip does: after fLength seconds (at animator speed 1) it sends its events in order, then loops while the state holds if bLoop.</summary>
+		/// <summary>What a state's clip does: it sends its events in order, each at its time in lstAt (at animator speed 1; at fLength if not given), then loops while the state holds if bLoop.</summary>
 		public class Clip
 		{
 			public string sState = "Base Layer.Idle";
 			public float fLength = 0.3f;
 			public bool bLoop;
 			public List<KeyValuePair<string, object>> lstEvent = new List<KeyValuePair<string, object>>();
+			public List<float> lstAt = new List<float>();
 		}
 
 		public static Action<string> Scene;

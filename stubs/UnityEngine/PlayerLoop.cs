@@ -218,7 +218,8 @@ namespace UnityEngine
 		internal static Component GetComponent(GameObject go, Type type, bool bAdd)
 		{
 			foreach (Component c in go.m_lstCmp) if (type.IsInstanceOfType(c) && Object.Alive(c)) return c;
-			return bAdd && IsStandIn(type) && type != typeof(Component) && type != typeof(MonoBehaviour) && type != typeof(Behaviour) && Object.Alive(go)
+			// A renderer is art, held only where the table gives it: code that tests for one finds none elsewhere.
+			return bAdd && IsStandIn(type) && !typeof(Renderer).IsAssignableFrom(type) && type != typeof(Component) && type != typeof(MonoBehaviour) && type != typeof(Behaviour) && Object.Alive(go)
 				? AddComponent(go, type, true) : null;
 		}
 

@@ -378,7 +378,7 @@ public class CShopController : MonoBehaviour {
 			}
 		} else if (gdsVO.Payment == "D"){
 			if (CGameProxy.Instance.Diamond < gdsVO.Price){
-				Alert("Not enough Crystals.");
+				Alert("Not enough Diamonds.");
 				return;
 			}
 		} else return;
@@ -541,7 +541,7 @@ public class CShopController : MonoBehaviour {
 		Debug.Log("BuyGold : " + UIButton.current.transform.parent.parent.name);
 		int nGdsNo = int.Parse(UIButton.current.transform.parent.parent.name.Split(':')[2]);
 		CGoodsVO gdsVO = CGameProxy.Instance.GetGoods(nGdsNo);
-		if (CGameProxy.Instance.Diamond < gdsVO.Price) {
+		if (gdsVO.Payment == "D" && CGameProxy.Instance.Diamond < gdsVO.Price) {
 			Alert("Not enough Diamonds.");
 			return;
 		}
@@ -615,7 +615,7 @@ public class CShopController : MonoBehaviour {
 
 		int nGdsNo = int.Parse(UIButton.current.transform.parent.parent.name.Split(':')[2]);
 		CGoodsVO gdsVO = CGameProxy.Instance.GetGoods(nGdsNo);
-		if (CGameProxy.Instance.Diamond < gdsVO.Price){
+		if (gdsVO.Payment == "D" && CGameProxy.Instance.Diamond < gdsVO.Price){
 			Alert("Not enough Diamonds."); return;}
 
 		CGameProxy.Instance.BuyExpr(nGdsNo);
@@ -644,7 +644,7 @@ public class CShopController : MonoBehaviour {
 			nSum = (int)(gdsVO.Price);
 		} else return;
 
-		if (CGameProxy.Instance.Diamond < nSum){
+		if (gdsVO.Payment == "D" && CGameProxy.Instance.Diamond < nSum){
 			Alert("Not enough Diamonds."); return;}
 
 		CGameProxy.Instance.BuyExtend(nGdsNo);
