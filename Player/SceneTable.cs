@@ -6,8 +6,9 @@
 // "at X Y Z" (position), "text TEXT" (label text), "Type.field=VALUE" (a component's setting, e.g. UIToggle.group=1),
 // "LIST METHOD" (the editor's wiring: a widget's event list, e.g. onClick, onChange, onFinished, calls METHOD of the first
 // script of the scene or prefab that has it) or the type names of its components. Clip lines: PARAMETER VALUE | SECONDS
-// [loop] | EVENT EVENT(ARG) …, VALUE * for any but 0; an event fires at the clip's end, or at SECONDS in it if EVENT@SECONDS
-// (in order of time).
+// [loop|hold] | EVENT EVENT(ARG) …, VALUE * for any but 0; an event fires at the clip's end, or at SECONDS in it if EVENT@SECONDS
+// (in order of time); "hold" stays at the clip's end while the value holds; PARAMETER VALUE MODEL: only for animators whose
+// object's name starts with MODEL, before the lines without one.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -172,29 +173,33 @@ public static class SceneTable
 	/// <summary>The clip a state parameter's value starts: its length and the events it fires, from [clips].</summary>
 	static Engine.Clip ClipFor(Animator anim, string sParam, int nValue)
 	{
+		string[] arrItem = null;
 		foreach(string sLine in Section("clips") ?? new List<string>())
 		{
-			string[] arrItem = sLine.Split('|');
-			string[] arrKey = arrItem[0].Trim().Split(' ');
+			string[] arrKey = sLine.Split('|')[0].Trim().Split(' ');
 			if(arrKey[0] != sParam || (arrKey[1] == "*" ? nValue == 0 : arrKey[1] != nValue.ToString())) continue;
-
-			Engine.Clip clip = new Engine.Clip();
-			clip.sState = "Base Layer." + sParam;
-			string[] arrLen = arrItem[1].Trim().Split(' ');
-			clip.fLength = float.Parse(arrLen[0], CultureInfo.InvariantCulture);
-			clip.bLoop = arrLen.Length > 1 && arrLen[1] == "loop";
-			foreach(string sItem in arrItem[2].Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
-			{
-				string sEvt = sItem.Split('@')[0];
-				clip.lstAt.Add(sItem.Contains("@") ? float.Parse(sItem.Split('@')[1], CultureInfo.InvariantCulture) : clip.fLength);
-				int n = sEvt.IndexOf('(');
-				object arg = n < 0 ? null : sEvt.Substring(n + 1, sEvt.Length - n - 2);
-				int nArg;
-				if(arg != null && int.TryParse((string)arg, out nArg)) arg = nArg;
-				clip.lstEvent.Add(new KeyValuePair<string, object>(n < 0 ? sEvt : sEvt.Substring(0, n), arg));
-			}
-			return clip;
+			if(arrKey.Length > 2 ? !anim.name.StartsWith(arrKey[2]) : arrItem != null) continue;
+			arrItem = sLine.Split('|');
+			if(arrKey.Length > 2) break;
 		}
-		return null;
+		if(arrItem == null) return null;
+
+		Engine.Clip clip = new Engine.Clip();
+		clip.sState = "Base Layer." + sParam;
+		string[] arrLen = arrItem[1].Trim().Split(' ');
+		clip.fLength = float.Parse(arrLen[0], CultureInfo.InvariantCulture);
+		clip.bLoop = arrLen.Length > 1 && arrLen[1] == "loop";
+		clip.bHold = arrLen.Length > 1 && arrLen[1] == "hold";
+		foreach(string sItem in arrItem[2].Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+		{
+			string sEvt = sItem.Split('@')[0];
+			clip.lstAt.Add(sItem.Contains("@") ? float.Parse(sItem.Split('@')[1], CultureInfo.InvariantCulture) : clip.fLength);
+			int n = sEvt.IndexOf('(');
+			object arg = n < 0 ? null : sEvt.Substring(n + 1, sEvt.Length - n - 2);
+			int nArg;
+			if(arg != null && int.TryParse((string)arg, out nArg)) arg = nArg;
+			clip.lstEvent.Add(new KeyValuePair<string, object>(n < 0 ? sEvt : sEvt.Substring(0, n), arg));
+		}
+		return clip;
 	}
 }

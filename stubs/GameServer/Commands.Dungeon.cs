@@ -209,7 +209,9 @@ public partial class Commands
 		AddList(stgs.Select(r => string.Join(FIELD, r.Skip(2))).ToList(), true);
 		AddList(ByStage(T("obstacles").Where(arrKey), r => new[] { r[3] }), true);
 		List<string> monCds = poss.Select(r => r[3]).Concat(traps.SelectMany(r => r[13].Split(',').Select(s => s.Split(':')[0]))).Distinct().ToList();
-		AddList(MonsterRows(monCds.Select(s => T("monsters").Find("MonCd", s))), true);
+		// the client finds a hero card's character among the monsters (CGameProxy.GetCharacter): one row for each card
+		IEnumerable<string[]> cards = T("drops").Where(arrKey).Where(r => int.Parse(r[2]) > 0 && int.Parse(r[2]) < 10000).Select(r => new[] { "0", "0", "1", "H", "1.0", "0", "0", "1", "1", "1", r[2] });
+		AddList(MonsterRows(monCds.Select(s => T("monsters").Find("MonCd", s)).Concat(cards)), true);
 		List<string> rows = new List<string>();
 		string sStg = null;
 		foreach (string[] tr in traps)

@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.Animator: keeps its parameters. A parameter set to a value that starts a state (the host's
 // Engine.ClipFor says which, and what the clip fires) plays that clip: it sends the clip's events to its object at their
-// times, by default at its end (OnAttack, OnAnimationEnd("atk") …), looping while the value holds if the clip loops. When a clip ends or its
-// value is left, the latest other parameter still starting an unfinished clip plays.
+// times, by default at its end (OnAttack, OnAnimationEnd("atk") …), looping while the value holds if the clip loops (staying at its end if it holds).
+// When a clip ends or its value is left, the latest other parameter still starting an unfinished clip plays.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -82,9 +82,9 @@ namespace UnityEngine
 			m_nNext = nTo;
 			if (m_fTime >= clipNow.fLength) {
 				nTo = clipNow.lstEvent.Count;
-				m_nNext = 0;
+				m_nNext = clipNow.bHold ? nTo : 0;
 				if (clipNow.bLoop) m_fTime = 0f;
-				else {
+				else if (!clipNow.bHold) {
 					m_clip = null;
 					m_setDone.Add(m_sParam);
 				}

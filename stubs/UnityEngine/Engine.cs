@@ -14,12 +14,13 @@ namespace UnityEngine
 {
 	public static class Engine
 	{
-		/// <summary>What a state's clip does: it sends its events in order, each at its time in lstAt (at animator speed 1; at fLength if not given), then loops while the state holds if bLoop.</summary>
+		/// <summary>What a state's clip does: it sends its events in order, each at its time in lstAt (at animator speed 1; at fLength if not given), then loops while the state holds if bLoop, or stays at its end while it holds if bHold.</summary>
 		public class Clip
 		{
 			public string sState = "Base Layer.Idle";
 			public float fLength = 0.3f;
 			public bool bLoop;
+			public bool bHold;
 			public List<KeyValuePair<string, object>> lstEvent = new List<KeyValuePair<string, object>>();
 			public List<float> lstAt = new List<float>();
 		}
