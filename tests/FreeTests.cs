@@ -24,12 +24,14 @@ public class FreeTests
 			Assert.Contains("Cnt \"0\"\n      Text \"Gold Key\"", sBox);
 			Assert.Equal("0", Item(play, 10101)[2]);
 
-			int nGold = play.Server.State.Int("Gold");
+			int nGold = play.Server.State.Int("Gold"), nMerc = play.Server.State.Int("MercUseCount");
 			Assert.Contains("Sector:00\n  FreeMonster(Clone)", play.Do("click PanelBoxReward/Bg/CloseButton", "click Passive2", "click OkButton", "wait 5", "show"));
-			string sEnd = play.Do("click Panel/Auto", "wait 130", "show GameTextPanel/PanelSuccess");
+			Assert.StartsWith("Summon\n  001_paladin(Clone)", play.Do("click Panel/Auto", "wait 2", "click Panel/SummonButton", "wait 1", "show Summon"));
+			string sEnd = play.Do("wait 130", "show GameTextPanel/PanelSuccess");
 			int nTake = int.Parse(Regex.Match(sEnd, "Gold \"([\\d,]+)\"").Groups[1].Value.Replace(",", ""));
 			Assert.True(nTake > 0);
 			Assert.Equal(nGold - 300 + nTake, play.Server.State.Int("Gold"));
+			Assert.Equal(nMerc + 1, play.Server.State.Int("MercUseCount"));
 			Assert.Contains("Label \"1/10\"", sEnd);
 			Assert.Equal("1", Item(play, 10201)[2]);
 
