@@ -47,6 +47,12 @@ public sealed class Play : IDisposable
 		return sb.ToString();
 	}
 
+	/// <summary>Whether the Player has ended (the game quit, or the commands ran out).</summary>
+	public bool Exited
+	{
+		get { return m_proc.WaitForExit(10000); }
+	}
+
 	/// <summary>Starts the game and signs in: "Intro" until "Image Button" shows, then the tap on BG that opens "main".</summary>
 	public string SignIn()
 	{

@@ -19,7 +19,7 @@ public class StartTests
 	}
 
 	[Fact]
-	public void ALostConnectionResendsOnYesAndRestartsOnNo()
+	public void ALostConnectionResendsOnYesAndOnNoRestartsOrQuitsInIntro()
 	{
 		using(Play play = new Play())
 		{
@@ -34,6 +34,13 @@ public class StartTests
 			play.Do("wait 120");
 			play.Server = GameServer.Start(play.Url, play.Server.State);
 			Assert.Contains("Image Button", play.Do("click ButtonNo", "wait 10", "show"));
+		}
+		using(Play play = new Play())
+		{
+			play.Server.State.GameDown = true;
+			Assert.Contains("Connection Lost. Reconnect?", play.Do("wait 5", "show PanelAlert"));
+			play.Do("click ButtonNo");
+			Assert.True(play.Exited);
 		}
 	}
 

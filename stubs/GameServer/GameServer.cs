@@ -63,6 +63,11 @@ public class GameServer
 		string sReply;
 		lock (State)
 		{
+			if (State.GameDown && sPath.EndsWith("/Command.aspx", StringComparison.OrdinalIgnoreCase))
+			{
+				ctx.Response.StatusCode = 503;
+				return;
+			}
 			if (sPath.EndsWith("/Command.aspx", StringComparison.OrdinalIgnoreCase))
 				sReply = Command(ctx.Request.Headers["Authoriation-Flyff"], sBody);
 			else if (sPath.EndsWith("/GDKApi.ashx", StringComparison.OrdinalIgnoreCase) || sPath.EndsWith("/SDKApi.ashx", StringComparison.OrdinalIgnoreCase))

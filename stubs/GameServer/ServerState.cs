@@ -23,6 +23,8 @@ public class ServerState
 	public Dictionary<string, Table> Tables = new Dictionary<string, Table>();
 	public string[] Account;
 	public bool LoggedIn = true;
+	/// <summary>Set by a test's own call: the game server does not answer (the portal still does).</summary>
+	public bool GameDown;
 	public RSA Rsa = RSA.Create(1024);
 	public Dictionary<long, AESCipher> Sessions = new Dictionary<long, AESCipher>();
 	/// <summary>diamond transactions: AddUseDiaTran / AddBuyDiaTran open one, the portal pays it, UpdUseDiaTran closes it</summary>
