@@ -7,14 +7,14 @@ public partial class Commands
 	/// <summary>account achievements whose reward is ready (the achievements tab's badge) | nDy | ACHVDY…</summary>
 	void GetAchieveDailyList()
 	{
-		m_rows.Add(T("achieves").Where("Acnt", m_lnAcntNo, "Status", "R").Count.ToString());
+		m_rows.Add(Ready("achieves"));
 		AddList(AchvRows("achievesdy"), false);
 	}
 
 	/// <summary>daily quests whose reward is ready (the daily tab's badge) | nAchv | ACHV…</summary>
 	void GetAccountAchieveList()
 	{
-		m_rows.Add(T("achievesdy").Where("Acnt", m_lnAcntNo, "Status", "R").Count.ToString());
+		m_rows.Add(Ready("achievesdy"));
 		AddList(AchvRows("achieves"), false);
 	}
 
@@ -62,6 +62,12 @@ public partial class Commands
 		m_rows.Add(AcctRow());
 		m_rows.Add(Acnt("Cash"));
 		AddList(AchvRows("achieves"), false);
+	}
+
+	/// <summary>the number of the account's rows of achieves / achievesdy whose reward is ready (status "R")</summary>
+	string Ready(string sTable)
+	{
+		return T(sTable).Where("Acnt", m_lnAcntNo, "Status", "R").Count.ToString();
 	}
 
 	/// <summary>the account's rows of achieves / achievesdy without the account column (ACHV 11 / ACHVDY 8 columns)</summary>

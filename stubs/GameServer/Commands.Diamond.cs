@@ -18,15 +18,15 @@ public partial class Commands
 		if (gds == null || gds[3] != (sKind == "B" ? "C" : "D"))
 			throw new CommandError(-3, "no such goods");
 		long lnNo = m_state.NextNo();
-		m_state.Trans.Add(lnNo, m_lnAcntNo, gds[1], sKind, Attr("mxw"), "", "N");
+		m_state.Trans.Add(lnNo, m_lnAcntNo, gds[1], sKind, "", "N");
 		m_rows.Add(gds[1]);
 		m_rows.Add(lnNo.ToString());
 	}
 
 	/// <summary>
-	/// trn, rslt, msg, pno: closes a transaction; delivered ("1") only when the portal paid it under that purchase number.
-	/// Spend: flag | goodsNo | count | ACCT | by the goods' division 1 nRows+HERO…, 4 (33-37) nUse+USEGOODS…, 5 nItem+ITEM…, 103 nAct+ACTIVEITEM….
-	/// Bought with money: flag | goodsNo | diamonds.
+	/// trn, rslt, msg, pno: closes a diamond-spend transaction (one bought with money never gets here: the portal's Purchase answers unpaid);
+	/// delivered ("1") only when the portal paid it under that purchase number →
+	/// flag | goodsNo | count | ACCT | by the goods' division 1 nRows+HERO…, 4 (33-37) nUse+USEGOODS…, 5 nItem+ITEM…, 103 nAct+ACTIVEITEM….
 	/// </summary>
 	void UpdUseDiaTran()
 	{
@@ -36,17 +36,11 @@ public partial class Commands
 		Table g = T("goods");
 		string[] gds = g.Find("GoodsNo", tran[2]);
 		int nGdsNo = int.Parse(tran[2]), nDiv = int.Parse(gds[0]), nCnt = int.Parse(gds[5]);
-		bool bPaid = Attr("rslt") == "1" && tran[5] != "" && Attr("pno") == tran[5];
+		string sPurchNo = m_state.Trans.Get(tran, "PurchaseNo");
+		bool bPaid = Attr("rslt") == "1" && sPurchNo != "" && Attr("pno") == sPurchNo;
 		m_state.Trans.Set(tran, "Done", "Y");
 		m_rows.Add(bPaid ? "1" : "0");
 		m_rows.Add(nGdsNo.ToString());
-		if (tran[3] == "B")
-		{
-			if (bPaid)
-				SetAcnt("Cash", AcntInt("Cash") + nCnt);
-			m_rows.Add(nCnt.ToString());
-			return;
-		}
 		m_rows.Add(nCnt.ToString());
 		int nAcctRow = m_rows.Count;
 		if (bPaid)
@@ -57,7 +51,7 @@ public partial class Commands
 					AddList(HeroRows(SummonHeroes(nCnt)), false);
 					break;
 				case 2:
-					SetAcnt("Gold", AcntInt("Gold") + nCnt);
+					AddGold(nCnt);
 					break;
 				case 4:
 					if (nGdsNo == 32)
@@ -81,20 +75,19 @@ public partial class Commands
 		m_rows.Insert(nAcctRow, AcctRow());
 	}
 
+	/// <summary>Uses up a transaction of the goods that the portal paid and UpdUseDiaTran delivered, refusing (nCode) when there is none.</summary>
+	protected void UsePaidTran(int nGdsNo, int nCode)
+	{
+		Table t = m_state.Trans;
+		string[] tran = t.Where("Acnt", m_lnAcntNo, "Gds", nGdsNo, "Done", "Y").FirstOrDefault(r => t.Get(r, "PurchaseNo") != "")
+			?? throw new CommandError(nCode, "Not enough Diamonds.");
+		t.Set(tran, "Done", "U");
+	}
+
 	/// <summary>New heroes of random hero characters (level 1) for the account; chars: the characters to draw from (default every hero character).</summary>
 	protected List<string[]> SummonHeroes(int nCnt, List<string[]> chars = null)
 	{
-		Table h = T("heroes");
 		chars = chars ?? T("characters").Where("Hero", "Y");
-		List<string[]> heroes = new List<string[]>();
-		for (int i = 0; i < nCnt; i++)
-		{
-			string[] c = chars[Random.Shared.Next(chars.Count)];
-			int nHeroNo = h.Rows.Select(r => int.Parse(r[1])).DefaultIfEmpty(0).Max() + 1;
-			heroes.Add(h.Add(m_lnAcntNo, nHeroNo, c[1], 0, 0, 0, 0, 0, 0, 0, FirstActive(), c[0]));
-		}
-		return heroes;
+		return Enumerable.Range(0, nCnt).Select(i => NewHero(chars[Random.Shared.Next(chars.Count)][0])).ToList();
 	}
-
-	protected string FirstActive() { return T("gameitems").Find("Div", "A")[1]; }
 }

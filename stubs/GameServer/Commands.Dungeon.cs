@@ -87,21 +87,20 @@ public partial class Commands
 		{
 			int nOld = h.Int(heroes[i], "AccExpr");
 			h.Set(heroes[i], "AccExpr", Math.Min(nMaxExpr, nOld + int.Parse(arrExp[i])));
-			if (Level("levels", nOld)[0] < nMaxLvl && Level("levels", h.Int(heroes[i], "AccExpr"))[0] == nMaxLvl)
+			if (Level("levels", nOld)[0] < nMaxLvl && HeroLevel(heroes[i]) == nMaxLvl)
 			{
 				bMax = true;
-				SendPost("Max Level", 10000, 100, h.Get(heroes[i], "HeroName") + " reached the max level.", "", 7);
+				SendPost("Max Level", 10000, 100, h.Get(heroes[i], "HeroName") + " reached the max level.");
 			}
 		}
-		int nAcntLvl = Level("acntlevels", AcntInt("AccExperience"))[0];
+		string sAcntLvl = AcntLevelRow(m_acnt)[0];
 		SetAcnt("AccExperience", AcntInt("AccExperience") + arrExp.Sum(int.Parse) / 3);
-		string[] lvl = T("acntlevels").Find("Level", Level("acntlevels", AcntInt("AccExperience"))[0]);
-		bool bLvlUp = int.Parse(lvl[0]) > nAcntLvl;
+		string[] lvl = AcntLevelRow(m_acnt);
+		bool bLvlUp = lvl[0] != sAcntLvl;
 		if (bLvlUp && lvl[7] != "20002")
-			SendPost("Level Up", int.Parse(lvl[7]), int.Parse(lvl[8]), "Account level " + lvl[0] + " reward", "", 7);
-		SetAcnt("Gold", AcntInt("Gold") + nGold);
-		string[] have = T("inventory").Find("Acnt", m_lnAcntNo, "ItemCd", 10000);
-		int nAdd = Math.Min(nJwl, int.Parse(lvl[6]) - (have == null ? 0 : int.Parse(have[2])));
+			SendPost("Level Up", int.Parse(lvl[7]), int.Parse(lvl[8]), "Account level " + lvl[0] + " reward");
+		AddGold(nGold);
+		int nAdd = Math.Min(nJwl, int.Parse(lvl[6]) - Have(10000));
 		if (nAdd > 0)
 			AddItem(10000, nAdd);
 		bool bRecord = false, bRuler = false;
@@ -145,7 +144,7 @@ public partial class Commands
 
 	/// <summary>
 	/// icd, cnt, dia (0, or 10 diamonds of paid cash for a second card): the reward card picked → ACCT | nRows | HERO… Z | nItem | ITEM…
-	/// icd 0 = gold, 1-9999 = a hero of that character (to the post box when the hero slots are full), else an item (tickets above 10 to the post box).
+	/// icd 0 = gold, 1-9999 = a hero of that character, else an item; given as GiveItem does, to the post box when it does not fit.
 	/// </summary>
 	void ReceiveRewardsItem()
 	{
@@ -156,27 +155,12 @@ public partial class Commands
 				throw new CommandError(-2, "Not enough Diamonds.");
 			m_state.Cash -= nDia;
 		}
-		List<string> heroes = new List<string>();
-		string[] tkt = T("inventory").Find("Acnt", m_lnAcntNo, "ItemCd", nItemCd);
-		if (nItemCd == 0)
-			SetAcnt("Gold", AcntInt("Gold") + nCnt);
-		else if (nItemCd < 10000)
-		{
-			string[] c = T("characters").Find("CharNo", nItemCd) ?? throw new CommandError(-3, "no such character");
-			if (T("heroes").Where("Acnt", m_lnAcntNo).Count >= AcntInt("MaxSlot"))
-				SendPost("Reward", 40000 + nItemCd, 1, "The Hero Slots are full.", "", 7);
-			else
-			{
-				int nHeroNo = T("heroes").Rows.Select(r => int.Parse(r[1])).DefaultIfEmpty(0).Max() + 1;
-				heroes = HeroRows(T("heroes").Add(m_lnAcntNo, nHeroNo, c[1], 0, 0, 0, 0, 0, 0, 0, FirstActive(), c[0]));
-			}
-		}
-		else if (nItemCd >= 10201 && nItemCd <= 10205 && tkt != null && int.Parse(tkt[2]) >= 10)
-			SendPost("Reward", nItemCd, nCnt, "Time Zone Tickets are full.", "", 7);
-		else
-			AddItem(nItemCd, nCnt);
+		List<string[]> heroes = new List<string[]>();
+		int nCd = nItemCd > 0 && nItemCd < 10000 ? 40000 + nItemCd : nItemCd;
+		if (GiveItem(nCd, nCnt, heroes) < 0)
+			SendPost("Reward", nCd, nCnt, "The reward did not fit.");
 		m_rows.Add(AcctRow());
-		AddList(heroes, true);
+		AddList(HeroRows(heroes), true);
 		AddList(ItemRows(), false);
 	}
 
@@ -195,7 +179,7 @@ public partial class Commands
 	/// <summary>a comrade ticket is left (MercUseCount below the account level's MaxUseCount)</summary>
 	bool Tickets()
 	{
-		return AcntInt("MercUseCount") < int.Parse(T("acntlevels").Find("Level", Level("acntlevels", AcntInt("AccExperience"))[0])[3]);
+		return AcntInt("MercUseCount") < int.Parse(AcntLevelRow(m_acnt)[3]);
 	}
 
 	/// <summary>

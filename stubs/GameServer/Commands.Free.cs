@@ -29,10 +29,7 @@ public partial class Commands
 		int nArea = IntAttr("acd"), nDiff = IntAttr("dff");
 		if (T("areas").Find("AreaCd", nArea) == null || nDiff < 1 || nDiff > 3)
 			throw new CommandError(-3, "no such scene");
-		string[] tkt = T("inventory").Find("Acnt", m_lnAcntNo, "ItemCd", 10200 + nArea);
-		if (tkt == null || int.Parse(tkt[2]) <= 0)
-			throw new CommandError(-2, "Not enough Time Zone Tickets.");
-		AddItem(10200 + nArea, -1);
+		TakeItem(10200 + nArea, 1, "Not enough Time Zone Tickets.");
 		SetAcnt("SceneNo", (nArea - 1) * 3 + nDiff);
 		m_rows.Add(nArea.ToString());
 		m_rows.Add(nDiff.ToString());
@@ -46,7 +43,7 @@ public partial class Commands
 	{
 		int nScn = AcntInt("SceneNo") > 0 ? AcntInt("SceneNo") : IntAttr("sno");
 		string sRow = SceneRow(nScn);
-		SpendGold(Attr("itms").Split(':', StringSplitOptions.RemoveEmptyEntries).Sum(s => T("gameitems").Int(T("gameitems").Find("Div", "F", "ItemCd", s), "Gold")));
+		SpendGold(BoostGold("F"));
 		m_rows.Add("1");
 		m_rows.Add(AcctRow());
 		m_rows.Add(sRow);
@@ -67,7 +64,7 @@ public partial class Commands
 	/// </summary>
 	void SaveFreePlay()
 	{
-		SetAcnt("Gold", AcntInt("Gold") + IntAttr("gd"));
+		AddGold(IntAttr("gd"));
 		int[] arrCd = { 10000, 10101, 10102, 10103 };
 		string[] arrAttr = { "mg", "gk", "sk", "bk" };
 		for (int i = 0; i < arrCd.Length; i++)
@@ -87,10 +84,7 @@ public partial class Commands
 	void SelectKeyReward()
 	{
 		int nKey = IntAttr("icd");
-		string[] key = T("inventory").Find("Acnt", m_lnAcntNo, "ItemCd", nKey);
-		if (nKey < 10101 || nKey > 10103 || key == null || int.Parse(key[2]) <= 0)
-			throw new CommandError(-2, "Not enough Keys.");
-		AddItem(nKey, -1);
+		TakeItem(nKey, 1, "Not enough Keys.");
 		List<string[]> rwds = T("keyrewards").Where("KeyItemCd", nKey);
 		int nRnd = Random.Shared.Next(1, 10001);
 		string[] rwd = rwds.FirstOrDefault(r => int.Parse(r[4]) >= nRnd) ?? rwds.Last();
@@ -98,13 +92,11 @@ public partial class Commands
 		string[] hero = null;
 		if (nCd >= 40000)
 		{
-			string[] c = T("characters").Find("CharNo", nCd - 40000);
-			int nHeroNo = T("heroes").Rows.Select(r => int.Parse(r[1])).DefaultIfEmpty(0).Max() + 1;
-			hero = T("heroes").Add(m_lnAcntNo, nHeroNo, c[1], 0, 0, 0, 0, 0, 0, 0, FirstActive(), c[0]);
+			hero = NewHero((nCd - 40000).ToString());
 			nCnt = 1;
 		}
 		else if (nCd == 0)
-			SetAcnt("Gold", AcntInt("Gold") + nCnt);
+			AddGold(nCnt);
 		else
 			AddItem(nCd, nCnt);
 		m_rows.Add((hero != null ? nCd : nKey).ToString());
@@ -114,6 +106,12 @@ public partial class Commands
 		AddList(ItemRows(), false);
 		if (hero != null)
 			AddList(HeroRows(hero), false);
+	}
+
+	/// <summary>the gold of the boosts itms (item codes ":") of one kind of gameitems.tsv: "F" free battle, "V" arena</summary>
+	int BoostGold(string sDiv)
+	{
+		return Attr("itms").Split(':', StringSplitOptions.RemoveEmptyEntries).Sum(s => T("gameitems").Int(T("gameitems").Find("Div", sDiv, "ItemCd", s), "Gold"));
 	}
 
 	/// <summary>SCENE (14 columns) of scenes.tsv</summary>

@@ -14,7 +14,7 @@ public partial class Commands
 		List<string[]> heroes = T("heroes").Where("Acnt", m_lnAcntNo);
 		AddList(T("characters").Where("Hero", "Y").Select(c =>
 		{
-			int[] lvls = heroes.Where(h => T("heroes").Get(h, "CharNo") == c[0]).Select(h => Level("levels", T("heroes").Int(h, "AccExpr"))[0]).ToArray();
+			int[] lvls = heroes.Where(h => T("heroes").Get(h, "CharNo") == c[0]).Select(HeroLevel).ToArray();
 			return CharRow(c[0]) + FIELD + Row(lvls.Length > 0 ? 1 : 0, lvls.Length > 0 ? lvls.Max() : 0);
 		}).ToList(), false);
 	}
@@ -72,22 +72,20 @@ public partial class Commands
 				string[] merc = m.Where("Acnt", m_lnAcntNo, "Owner", a[0]).LastOrDefault();
 				string[] hero = merc == null ? null : T("heroes").Find("HeroNo", merc[3]);
 				return FriendRow(a) + FIELD + Row(merc == null ? "0" : merc[0], merc == null ? "" : merc[4], merc == null ? "" : merc[5], a[3],
-					hero == null ? "" : string.Join(":", hero[1], hero[5], Level("levels", int.Parse(hero[3]))[0], HeroChar(hero, "ImageName"), HeroChar(hero, "MaxEnchant")));
+					hero == null ? "" : string.Join(":", hero[1], hero[5], HeroLevel(hero), HeroChar(hero, "ImageName"), HeroChar(hero, "MaxEnchant")));
 			}).ToList(), false);
 	}
 
-	/// <summary>nFriend | FRIEND (acnt, nick, img, lastUpd, accExpr, relation)… of players not in the list yet</summary>
-	void GetGameFriendsListBySummon()
-	{
-		AddList(T("accounts").Rows.Where(a => a[1] != "" && a[0] != m_lnAcntNo.ToString() && FriendRel(a[0]) > 1).Take(10)
-			.Select(a => Row(a[0], a[1], a[16], LastLogin(a), a[3], FriendRel(a[0]))).ToList(), false);
-	}
+	/// <summary>the players not in the list yet → see AddPlayers</summary>
+	void GetGameFriendsListBySummon() { AddPlayers(a => a[0] != m_lnAcntNo.ToString() && FriendRel(a[0]) > 1); }
 
-	/// <summary>nick → nFriend | FRIEND (acnt, nick, img, lastUpd, accExpr, relation)… of the players whose nickname holds it</summary>
-	void GetGameFriendsListByNickname()
+	/// <summary>nick: the players whose nickname holds it → see AddPlayers</summary>
+	void GetGameFriendsListByNickname() { AddPlayers(a => a[1].Contains(Attr("nick"), StringComparison.OrdinalIgnoreCase)); }
+
+	/// <summary>nFriend | FRIEND (acnt, nick, img, lastUpd, accExpr, relation)… of the first 10 players (with a nickname) picked</summary>
+	void AddPlayers(Func<string[], bool> pick)
 	{
-		AddList(T("accounts").Rows.Where(a => a[1] != "" && a[1].Contains(Attr("nick"), StringComparison.OrdinalIgnoreCase)).Take(10)
-			.Select(a => Row(a[0], a[1], a[16], LastLogin(a), a[3], FriendRel(a[0]))).ToList(), false);
+		AddList(T("accounts").Rows.Where(a => a[1] != "" && pick(a)).Take(10).Select(a => Row(a[0], a[1], a[16], LastLogin(a), a[3], FriendRel(a[0]))).ToList(), false);
 	}
 
 	/// <summary>fno → relation after | result (1 added, -1 already in the list, -2 list full) | the friend's hero with the account | the account's hero with the friend</summary>
@@ -97,7 +95,7 @@ public partial class Commands
 		Table f = T("gamefriends");
 		int nRet = f.Find("Acnt", m_lnAcntNo, "Friend", fa[0]) != null ? -1 : f.Where("Acnt", m_lnAcntNo).Count >= FRIEND_MAX ? -2 : 1;
 		if (nRet == 1)
-			f.Add(m_lnAcntNo, fa[0], Now());
+			f.Add(m_lnAcntNo, fa[0]);
 		m_rows.Add(FriendRel(fa[0]).ToString());
 		m_rows.Add(nRet.ToString());
 		m_rows.Add(MercHero(m_lnAcntNo.ToString(), fa[0]));
@@ -167,15 +165,7 @@ public partial class Commands
 	{
 		m_rows.Add(AcctRow(fa));
 		m_rows.Add(FriendRel(fa[0]).ToString());
-		List<string> rows = new List<string>();
-		foreach (string[] tm in T("teams").Where("Acnt", fa[0]).OrderBy(r => int.Parse(r[1]) * 3 + int.Parse(r[2])))
-		{
-			string[] hero = T("heroes").Find("HeroNo", tm[3]);
-			List<string> skills = SkillRows(hero[11]);
-			foreach (string sSkill in skills.Count > 0 ? skills : new List<string> { Row(Enumerable.Repeat("0", 25).ToArray()) })
-				rows.Add(Row(HeroUpdRow(hero), CharRow(hero[11]), tm[1], tm[2], sSkill));
-		}
-		AddList(rows, true);
+		AddList(T("teams").Where("Acnt", fa[0]).OrderBy(r => int.Parse(r[1]) * 3 + int.Parse(r[2])).SelectMany(tm => TeamHeroRows(T("heroes").Find("HeroNo", tm[3]), tm[1], tm[2])).ToList(), true);
 		AddList(FofRows(fa), true);
 		m_rows.Add(MercHero(m_lnAcntNo.ToString(), fa[0]));
 		m_rows.Add(MercHero(fa[0], m_lnAcntNo.ToString()));
@@ -192,17 +182,17 @@ public partial class Commands
 		return T("accounts").Find("AccountNo", sNo) ?? throw new CommandError(-1, "The account doesn't exist.");
 	}
 
-	/// <summary>A comrade ticket of the account (MercUseCount below the level's MaxUseCount), refusing (-4) when none is left.</summary>
+	/// <summary>A comrade ticket of the account, refusing (-4) when none is left.</summary>
 	void UseTicket()
 	{
-		if (AcntInt("MercUseCount") >= int.Parse(AcntLevelRow(m_acnt)[3]))
+		if (!Tickets())
 			throw new CommandError(-4, "No more Comrade Ticket.");
 		SetAcnt("MercUseCount", AcntInt("MercUseCount") + 1);
 	}
 
 	void AddMerc(string sAcnt, string sOwner, string sHeroNo, string sDv)
 	{
-		T("mercs").Add(T("mercs").Rows.Select(r => int.Parse(r[0])).DefaultIfEmpty(0).Max() + 1, sAcnt, sOwner, sHeroNo, sDv, "N", Now());
+		T("mercs").Add(T("mercs").Next("No"), sAcnt, sOwner, sHeroNo, sDv, "N");
 	}
 
 	/// <summary>the latest hero of sOwner with sAcnt: "owner:heroNo:charNo:dv:usedYN:ench:lvl:name:image:maxEnch", or ""</summary>
@@ -210,7 +200,7 @@ public partial class Commands
 	{
 		string[] merc = T("mercs").Where("Acnt", sAcnt, "Owner", sOwner).LastOrDefault();
 		string[] hero = merc == null ? null : T("heroes").Find("HeroNo", merc[3]);
-		return hero == null ? "" : string.Join(":", sOwner, hero[1], hero[11], merc[4], merc[5], hero[5], Level("levels", int.Parse(hero[3]))[0], hero[2], HeroChar(hero, "ImageName"), HeroChar(hero, "MaxEnchant"));
+		return hero == null ? "" : string.Join(":", sOwner, hero[1], hero[11], merc[4], merc[5], hero[5], HeroLevel(hero), hero[2], HeroChar(hero, "ImageName"), HeroChar(hero, "MaxEnchant"));
 	}
 
 	string HeroChar(string[] hero, string sCol)

@@ -80,9 +80,6 @@ public partial class Commands
 		T("acntactive").Set(row, "Lvl", int.Parse(row[2]) + 1);
 	}
 
-	/// <summary>the number of account achievements whose reward is ready (status "R")</summary>
-	void GetAccountAchieveRewardsCount()
-	{
-		m_rows.Add(T("achieves").Where("Acnt", m_lnAcntNo, "Status", "R").Count.ToString());
-	}
+	/// <summary>the number of account achievements whose reward is ready</summary>
+	void GetAccountAchieveRewardsCount() { m_rows.Add(Ready("achieves")); }
 }

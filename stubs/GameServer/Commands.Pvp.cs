@@ -84,12 +84,7 @@ public partial class Commands
 		}
 		int nApp = AppCount(pvp);
 		if (Attr("dia") == "1")
-		{
-			string[] tran = m_state.Trans.Rows.FirstOrDefault(r => r[1] == m_lnAcntNo.ToString() && r[2] == "10102" && r[5] != "" && r[6] == "Y");
-			if (tran == null)
-				throw new CommandError(-2, "Not enough Diamonds.");
-			m_state.Trans.Set(tran, "Done", "U");
-		}
+			UsePaidTran(10102, -2);
 		else
 		{
 			if (nApp <= 0)
@@ -97,20 +92,13 @@ public partial class Commands
 			p.Set(pvp, "AppBase", nApp - 1);
 			p.Set(pvp, "AppDt", Now());
 		}
-		SpendGold(Attr("itms").Split(':', StringSplitOptions.RemoveEmptyEntries).Sum(s => T("gameitems").Int(T("gameitems").Find("Div", "V", "ItemCd", s), "Gold")));
+		SpendGold(BoostGold("V"));
 		p.Set(pvp, "EnemyNo", enemy[0]);
 		m_rows.Add(enemy[0]);
 		m_rows.Add(AcctRow());
 		m_rows.Add(PvpAcctRow(pvp));
 		m_rows.Add(PvpAcctRow(enemy));
-		List<string> rows = new List<string>();
-		foreach (string[] dk in d.Where("Acnt", enemy[0], "Area", nArea).OrderBy(r => r[2]))
-		{
-			string[] hero = T("heroes").Find("HeroNo", dk[3]);
-			string sHead = HeroUpdRow(hero) + FIELD + CharRow(T("heroes").Get(hero, "CharNo")) + FIELD + Row(0, dk[2]);
-			rows.AddRange(SkillRows(T("heroes").Get(hero, "CharNo")).Select(s => sHead + FIELD + s));
-		}
-		AddList(rows, false);
+		AddList(d.Where("Acnt", enemy[0], "Area", nArea).OrderBy(r => r[2]).SelectMany(dk => TeamHeroRows(T("heroes").Find("HeroNo", dk[3]), 0, dk[2])).ToList(), false);
 	}
 
 	/// <summary>
@@ -151,7 +139,7 @@ public partial class Commands
 	{
 		Table p = T("pvp");
 		return p.Find("Acnt", lnAcnt, "AreaCd", nArea)
-			?? p.Add(lnAcnt, nArea, p.Rows.Select(r => int.Parse(r[2])).DefaultIfEmpty(0).Max() + 1, 1000, 0, 0, 0, MAX_APP, Now(), 30, "");
+			?? p.Add(lnAcnt, nArea, p.Next("PvpNo"), 1000, 0, 0, 0, MAX_APP, Now(), 30, "");
 	}
 
 	/// <summary>tries now: one comes back every AppMin minutes after AppDt, up to MAX_APP (as CPvpAccountVO.CurrentAppCount)</summary>

@@ -22,7 +22,7 @@ public partial class Commands
 	void BuyGold()
 	{
 		string[] gds = PayGoods(Goods(2));
-		SetAcnt("Gold", AcntInt("Gold") + int.Parse(gds[5]));
+		AddGold(int.Parse(gds[5]));
 		m_rows.Add(gds[5]);
 		m_rows.Add(AcctRow());
 	}
@@ -39,8 +39,7 @@ public partial class Commands
 	void BuyMagic()
 	{
 		string[] gds = Goods(5);
-		string[] inv = T("inventory").Find("Acnt", m_lnAcntNo, "ItemCd", 10000);
-		if ((inv == null ? 0 : int.Parse(inv[2])) + int.Parse(gds[5]) > int.Parse(AcntLevelRow(m_acnt)[6]))
+		if (Have(10000) + int.Parse(gds[5]) > int.Parse(AcntLevelRow(m_acnt)[6]))
 			throw new CommandError(-15, "Crystals are full.");
 		PayGoods(gds);
 		AddItem(10000, int.Parse(gds[5]));
@@ -154,10 +153,9 @@ public partial class Commands
 	/// </summary>
 	protected int GiveItem(int nItemCd, int n, List<string[]> heroes)
 	{
-		string[] inv = T("inventory").Find("Acnt", m_lnAcntNo, "ItemCd", nItemCd);
-		int nHave = inv == null ? 0 : int.Parse(inv[2]);
+		int nHave = Have(nItemCd);
 		if (nItemCd == 0)
-			SetAcnt("Gold", AcntInt("Gold") + n);
+			AddGold(n);
 		else if (nItemCd == 30001)
 		{
 			if (AcntInt("SummonPoint") + n > 500)
@@ -183,14 +181,6 @@ public partial class Commands
 		else
 			AddItem(nItemCd, n);
 		return 0;
-	}
-
-	/// <summary>A new level 1 hero of the character for the account.</summary>
-	protected string[] NewHero(string sCharNo)
-	{
-		Table h = T("heroes");
-		string[] c = T("characters").Find("CharNo", sCharNo) ?? throw new CommandError(-3, "no such character");
-		return h.Add(m_lnAcntNo, h.Rows.Select(r => int.Parse(r[1])).DefaultIfEmpty(0).Max() + 1, c[1], 0, 0, 0, 0, 0, 0, 0, FirstActive(), c[0]);
 	}
 
 	/// <summary>The account level row (CAccountLevelVO: Level, Experience, TotalExperience, MaxUseCount, MaxRentCount, MaxRcvCount, MaxMagicCount …) of an account.</summary>

@@ -52,7 +52,7 @@ public partial class Commands
 			SetAcnt("AttendCount", nAttend);
 			SetAcnt("AttendDate", sToday);
 			string[] rwd = att[nAttend - 1];
-			SendPost("Attendance", int.Parse(rwd[1]), int.Parse(rwd[2]), "Attendance reward, day " + nAttend, "", 7);
+			SendPost("Attendance", int.Parse(rwd[1]), int.Parse(rwd[2]), "Attendance reward, day " + nAttend);
 		}
 		m_rows.Add(nAttend.ToString());
 		AddList(att.Select(r => string.Join(FIELD, r)).ToList(), true);
@@ -92,12 +92,7 @@ public partial class Commands
 		AddList(rows, false);
 		m_rows.Add(Now());
 		AddList(UseGoodsRows(), true);
-		List<string[]> heroes = T("heroes").Where("Acnt", m_lnAcntNo);
-		AddList(T("characters").Where("Hero", "Y").Select(c =>
-		{
-			int[] lvls = heroes.Where(h => T("heroes").Get(h, "CharNo") == c[0]).Select(h => Level("levels", T("heroes").Int(h, "AccExpr"))[0]).ToArray();
-			return CharRow(c[0]) + FIELD + Row(lvls.Length > 0 ? 1 : 0, lvls.Length > 0 ? lvls.Max() : 0);
-		}).ToList(), false);
+		GetCharacterList();
 	}
 
 	/// <summary>serverTime | nUse | USEGOODS…</summary>
@@ -127,10 +122,9 @@ public partial class Commands
 		AddList(T("messages").Rows.Select(r => string.Join(FIELD, r)).ToList(), false);
 	}
 
-	/// <summary>Puts a post in the account's post box; it expires after nDays.</summary>
-	protected void SendPost(string sSender, int nItemCd, int nCnt, string sMsg, string sEtc, int nDays)
+	/// <summary>Puts a post in the account's post box; it expires after 7 days.</summary>
+	protected void SendPost(string sSender, int nItemCd, int nCnt, string sMsg)
 	{
-		int nRegNo = T("posts").Rows.Select(r => int.Parse(r[1])).DefaultIfEmpty(0).Max() + 1;
-		T("posts").Add(m_lnAcntNo, nRegNo, sSender, nItemCd, nCnt, sMsg, sEtc, ItemName(nItemCd), nDays, DateTime.Now.AddDays(nDays).ToString(ServerState.TIME_FMT));
+		T("posts").Add(m_lnAcntNo, T("posts").Next("RegNo"), sSender, nItemCd, nCnt, sMsg, "", ItemName(nItemCd), 7, DateTime.Now.AddDays(7).ToString(ServerState.TIME_FMT));
 	}
 }

@@ -97,7 +97,7 @@ public partial class Commands
 			throw new CommandError(-4, "The last 3 heroes cannot be sold.");
 		int nGold = 100 << (MaxEnch(hero) - 1);
 		DropHero(hero);
-		SetAcnt("Gold", AcntInt("Gold") + nGold);
+		AddGold(nGold);
 		Add(hero[1]);
 		Add(nGold);
 		m_rows.Add(AcctRow());
@@ -106,10 +106,10 @@ public partial class Commands
 	/// <summary>icd: sells one stone (100CG: C colour 1-3, G grade 1-3) for 100 × 5^(G − 1) gold → itemCd | gold | ACCT</summary>
 	void SellJewel()
 	{
-		int nItemCd = IntAttr("icd");
-		TakeItem(nItemCd, 1, true);
+		int nItemCd = StoneAttr();
+		TakeItem(nItemCd, 1, "Not enough Crystals.");
 		int nGold = 100 * (int)Math.Pow(5, nItemCd % 10 - 1);
-		SetAcnt("Gold", AcntInt("Gold") + nGold);
+		AddGold(nGold);
 		Add(nItemCd);
 		Add(nGold);
 		m_rows.Add(AcctRow());
@@ -119,8 +119,8 @@ public partial class Commands
 	void EquipJewel()
 	{
 		string[] hero = MyHero(Attr("hno"));
-		int nItemCd = IntAttr("icd");
-		TakeItem(nItemCd, 1, true);
+		int nItemCd = StoneAttr();
+		TakeItem(nItemCd, 1, "Not enough Crystals.");
 		T("heroes").Set(hero, new[] { "RSt", "GSt", "YSt" }[nItemCd / 10 % 10 - 1], nItemCd);
 		Add(nItemCd);
 		m_rows.Add(HeroUpdRow(hero));
@@ -137,7 +137,7 @@ public partial class Commands
 		if (!bCrystal && (!IsStone(nItemCd) || nItemCd % 10 == 3))
 			throw new CommandError(-3, "no such recipe");
 		int nMadeCd = bCrystal ? 10001 + 10 * Random.Shared.Next(1, 4) : nItemCd + 1;
-		TakeItem(nItemCd, bCrystal ? 100 : 5, !bCrystal);
+		TakeItem(nItemCd, bCrystal ? 100 : 5, "Not enough Crystals.");
 		bool bOk = bCrystal || Random.Shared.Next(10) >= 3;
 		if (bOk)
 			AddItem(nMadeCd, 1);
@@ -157,10 +157,7 @@ public partial class Commands
 		int nItemCd = IntAttr("icd");
 		if (T("gameitems").Find("Div", "A", "ItemCd", nItemCd) == null)
 			throw new CommandError(-3, "no such active skill");
-		string[] tran = m_state.Trans.Where("Acnt", m_lnAcntNo, "Gds", 10200 + MaxEnch(hero), "Done", "Y").FirstOrDefault(r => r[5] != "");
-		if (tran == null)
-			throw new CommandError(-5, "Not enough Diamonds.");
-		m_state.Trans.Set(tran, "Done", "S");
+		UsePaidTran(10200 + MaxEnch(hero), -5);
 		T("heroes").Set(hero, "Act", nItemCd);
 		Add(nItemCd);
 		m_rows.Add(AcctRow());
@@ -178,8 +175,7 @@ public partial class Commands
 		int nTier = MaxEnch(hero), nBase = 5 * nTier * (nTier - 1) / 2 + 20, nLocks = arrLock.Count(s => s == "1");
 		if (arrLock.Length != 3 || nLocks > 2)
 			throw new CommandError(-3, "Only up to 2 gear parts can be locked.");
-		string[] inv = T("inventory").Find("Acnt", m_lnAcntNo, "ItemCd", 10000);
-		if (inv == null || int.Parse(inv[2]) < nBase)
+		if (Have(10000) < nBase)
 			throw new CommandError(-2, "Not enough Crystals.");
 		SpendGold(nLocks * nBase * 5);
 		AddItem(10000, -nBase);
@@ -211,16 +207,12 @@ public partial class Commands
 	}
 
 	/// <summary>the hero's tier: its character's MaxEnchant</summary>
-	int MaxEnch(string[] hero)
-	{
-		Table c = T("characters");
-		return c.Int(c.Find("CharNo", T("heroes").Get(hero, "CharNo")), "MaxEnchant");
-	}
+	int MaxEnch(string[] hero) { return int.Parse(HeroChar(hero, "MaxEnchant")); }
 
 	/// <summary>fully upgraded and level 30 or more: what fusion asks</summary>
 	bool FullHero(string[] hero)
 	{
-		return T("heroes").Int(hero, "Ench") == MaxEnch(hero) && Level("levels", T("heroes").Int(hero, "AccExpr"))[0] >= 30;
+		return T("heroes").Int(hero, "Ench") == MaxEnch(hero) && HeroLevel(hero) >= 30;
 	}
 
 	/// <summary>Takes a hero away with its places in the teams and arena decks and its gear.</summary>
@@ -238,14 +230,9 @@ public partial class Commands
 		return nItemCd / 100 == 100 && nItemCd / 10 % 10 is >= 1 and <= 3 && nItemCd % 10 is >= 1 and <= 3;
 	}
 
-	/// <summary>Takes n of an item (bStone: only a stone), refusing (-2) when there are fewer.</summary>
-	void TakeItem(int nItemCd, int n, bool bStone)
+	/// <summary>icd: a stone, refusing (-3) anything else</summary>
+	int StoneAttr()
 	{
-		string[] row = T("inventory").Find("Acnt", m_lnAcntNo, "ItemCd", nItemCd);
-		if (bStone && !IsStone(nItemCd))
-			throw new CommandError(-3, "no such stone");
-		if (row == null || int.Parse(row[2]) < n)
-			throw new CommandError(-2, "Not enough Crystals.");
-		AddItem(nItemCd, -n);
+		return IsStone(IntAttr("icd")) ? IntAttr("icd") : throw new CommandError(-3, "no such stone");
 	}
 }

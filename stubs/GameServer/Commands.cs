@@ -91,12 +91,14 @@ public partial class Commands
 
 	protected void SetAcnt(string sCol, object val) { T("accounts").Set(m_acnt, sCol, val); }
 
+	protected void AddGold(int nGold) { SetAcnt("Gold", AcntInt("Gold") + nGold); }
+
 	/// <summary>Spends gold, refusing (-2) when there is not enough.</summary>
 	protected void SpendGold(int nGold)
 	{
 		if (AcntInt("Gold") < nGold)
 			throw new CommandError(-2, "Not enough Golds.");
-		SetAcnt("Gold", AcntInt("Gold") - nGold);
+		AddGold(-nGold);
 	}
 
 	protected static string Now() { return DateTime.Now.ToString(ServerState.TIME_FMT); }
@@ -140,6 +142,21 @@ public partial class Commands
 		return row == null ? "" : row[1];
 	}
 
+	/// <summary>How many of an item the account holds.</summary>
+	protected int Have(int nItemCd)
+	{
+		string[] row = T("inventory").Find("Acnt", m_lnAcntNo, "ItemCd", nItemCd);
+		return row == null ? 0 : int.Parse(row[2]);
+	}
+
+	/// <summary>Takes n of an item, refusing (-2 sShort) when there are fewer.</summary>
+	protected void TakeItem(int nItemCd, int n, string sShort)
+	{
+		if (Have(nItemCd) < n)
+			throw new CommandError(-2, sShort);
+		AddItem(nItemCd, -n);
+	}
+
 	/// <summary>Adds n of an item to the account's inventory (n may be negative).</summary>
 	protected int AddItem(int nItemCd, int n)
 	{
@@ -181,6 +198,15 @@ public partial class Commands
 		return new[] { int.Parse(lvls[i][0]), int.Parse(lvls[i][2]) - nStart, nStart };
 	}
 
+	protected int HeroLevel(string[] hero) { return Level("levels", T("heroes").Int(hero, "AccExpr"))[0]; }
+
+	/// <summary>A new level 1 hero of the character for the account, with the first player active skill.</summary>
+	protected string[] NewHero(string sCharNo)
+	{
+		string[] c = T("characters").Find("CharNo", sCharNo) ?? throw new CommandError(-3, "no such character");
+		return T("heroes").Add(m_lnAcntNo, T("heroes").Next("HeroNo"), c[1], 0, 0, 0, 0, 0, 0, 0, T("gameitems").Find("Div", "A")[1], c[0]);
+	}
+
 	/// <summary>HEROUPD (13 columns): heroNo, name, accExpr, useIdx, lvl, totExpr, curExpr, ench, accEnchPt, rSt, gSt, ySt, act.</summary>
 	protected string HeroUpdRow(string[] hero)
 	{
@@ -200,6 +226,15 @@ public partial class Commands
 	protected List<string> HeroRows(IEnumerable<string[]> heroes)
 	{
 		return heroes.SelectMany(HeroRows).ToList();
+	}
+
+	/// <summary>TEAMHERO rows: HEROUPD + CHAR + team + slot + SKILL, one row for each skill of the hero.</summary>
+	protected List<string> TeamHeroRows(string[] hero, object team, object slot)
+	{
+		string sCharNo = T("heroes").Get(hero, "CharNo");
+		List<string> skills = SkillRows(sCharNo);
+		return (skills.Count > 0 ? skills : new List<string> { Row(Enumerable.Repeat("0", 25).ToArray()) })
+			.Select(s => Row(HeroUpdRow(hero), CharRow(sCharNo), team, slot, s)).ToList();
 	}
 
 	/// <summary>MONSTER rows: monCd, expr, lvl, type, scale, minGold, maxGold, atk/def/hth ratio + CHAR + first SKILL (more than 39 columns), then further SKILL rows.</summary>

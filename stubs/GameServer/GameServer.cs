@@ -1,4 +1,4 @@
-// Stand-in for the game server (/Command.aspx) and the Mobblo portal API (/GDKApi.ashx, /SDKApi.ashx), on loopback only.
+// Stand-in for the game server (/Command.aspx) and the Mobblo portal API (/GDKApi.ashx), on loopback only.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -61,16 +61,17 @@ public class GameServer
 		string sBody = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
 		string sPath = ctx.Request.Url.AbsolutePath;
 		string sReply;
+		bool bGame = sPath.EndsWith("/Command.aspx", StringComparison.OrdinalIgnoreCase);
 		lock (State)
 		{
-			if (State.GameDown && sPath.EndsWith("/Command.aspx", StringComparison.OrdinalIgnoreCase))
+			if (bGame && State.GameDown)
 			{
 				ctx.Response.StatusCode = 503;
 				return;
 			}
-			if (sPath.EndsWith("/Command.aspx", StringComparison.OrdinalIgnoreCase))
+			if (bGame)
 				sReply = Command(ctx.Request.Headers["Authoriation-Flyff"], sBody);
-			else if (sPath.EndsWith("/GDKApi.ashx", StringComparison.OrdinalIgnoreCase) || sPath.EndsWith("/SDKApi.ashx", StringComparison.OrdinalIgnoreCase))
+			else if (sPath.EndsWith("/GDKApi.ashx", StringComparison.OrdinalIgnoreCase))
 				sReply = new Portal(State).Run(Form(sBody));
 			else
 			{

@@ -1,4 +1,4 @@
-// Stand-in for the Mobblo portal API (/GDKApi.ashx, /SDKApi.ashx): the JSON the SDK's callbacks read.
+// Stand-in for the Mobblo portal API (/GDKApi.ashx): the JSON the SDK's callbacks read.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
@@ -26,7 +26,6 @@ public class Portal
 		{
 			case "InitSDK":
 			case "SetGameEnvironment":
-			case "AddUserFriend":
 				return Json("1", "success", "");
 			case "GetGameEnvironment":
 				return Json("1", "success", new[] { new { env_flag = ENV } });
@@ -102,7 +101,7 @@ public class Portal
 	{
 		string[] tran = m_state.Trans.Find("TranNo", P("no"), "Acnt", m_state.Get("AccountNo"), "Kind", "U", "Done", "N");
 		int nHave = m_state.Int("Cash");
-		if (tran == null || nCash < 0 || nHave < nCash || nHave == 0)
+		if (tran == null || nHave < nCash || nHave == 0)
 			return Json("-1", tran == null ? "No such transaction." : "Not enough cash.", new { purchase_no = "", trans_no = P("no"), cash = nHave.ToString() });
 		m_state.Set("Cash", nHave - nCash);
 		m_state.Trans.Set(tran, "PurchaseNo", "P" + m_state.NextNo());

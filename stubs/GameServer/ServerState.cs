@@ -28,13 +28,12 @@ public class ServerState
 	public RSA Rsa = RSA.Create(1024);
 	public Dictionary<long, AESCipher> Sessions = new Dictionary<long, AESCipher>();
 	/// <summary>diamond transactions: AddUseDiaTran / AddBuyDiaTran open one, the portal pays it, UpdUseDiaTran closes it</summary>
-	public Table Trans = new Table { Name = "trans", Cols = new[] { "TranNo", "Acnt", "Gds", "Kind", "Mxw", "PurchaseNo", "Done" } };
+	public Table Trans = new Table { Name = "trans", Cols = new[] { "TranNo", "Acnt", "Gds", "Kind", "PurchaseNo", "Done" } };
 	long m_lnNo = 1000;
 
-	public ServerState(string sAccount = null, string sDataDir = null)
+	public ServerState(string sAccount = null)
 	{
-		sDataDir = sDataDir ?? Path.Combine(Path.GetDirectoryName(typeof(ServerState).Assembly.Location), "data");
-		foreach (string sPath in Directory.GetFiles(sDataDir, "*.tsv"))
+		foreach (string sPath in Directory.GetFiles(Path.Combine(Path.GetDirectoryName(typeof(ServerState).Assembly.Location), "data"), "*.tsv"))
 		{
 			Table tbl = Table.Load(sPath);
 			Tables[tbl.Name] = tbl;

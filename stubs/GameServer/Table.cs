@@ -55,6 +55,12 @@ public class Table
 		return Rows.FirstOrDefault(row => Match(row, arrKv));
 	}
 
+	/// <summary>One more than the highest number in the column (1 for none): the number of a new row.</summary>
+	public int Next(string sCol)
+	{
+		return Rows.Select(row => int.Parse(row[Col(sCol)])).DefaultIfEmpty(0).Max() + 1;
+	}
+
 	public string[] Add(params object[] arrVals)
 	{
 		string[] row = arrVals.Select(v => Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
