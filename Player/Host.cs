@@ -34,7 +34,7 @@ public class Host
 
 		switch(sCmd)
 		{
-		case "": case "#": break;
+		case "": break;
 		case "wait": Wait(float.Parse(sArg, CultureInfo.InvariantCulture)); break;
 		case "click": Act(sArg, go => UICamera.Notify(go, "OnClick", null)); break;
 		case "tap": Act(sArg, go => Engine.Tap(go.GetComponent<Collider>())); break;
@@ -84,14 +84,13 @@ public class Host
 
 	static object Value(string s)
 	{
-		int n;
 		bool b;
 		if(s.Length == 0) return null;
-		return int.TryParse(s, out n) ? (object)n : bool.TryParse(s, out b) ? (object)b : s;
+		return bool.TryParse(s, out b) ? (object)b : s;
 	}
 
 	/// <summary>The active object at the path from a root, else the first active one whose path ends with it.</summary>
-	public GameObject Find(string sPath)
+	GameObject Find(string sPath)
 	{
 		foreach(GameObject go in Engine.Roots())
 		{

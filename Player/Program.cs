@@ -5,13 +5,12 @@ using System.IO;
 
 static class Program
 {
-	static int Main(string[] args)
+	static void Main(string[] args)
 	{
 		Host host = new Host(Console.Out);
 		host.Start();
 		TextReader reader = args.Length > 0 ? File.OpenText(args[0]) : Console.In;
 		string sLine;
 		while ((sLine = reader.ReadLine()) != null && host.Do(sLine)) { }
-		return 0;
 	}
 }

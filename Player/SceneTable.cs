@@ -3,7 +3,7 @@
 // written). Sections: [scene NAME], [prefab NAME], [asset BUNDLE NAME] (NAME may end with *), [clips].
 // Object lines: PATH | item | item …, PATH from a root in a scene and from the prefab's root ("." is the root) in a
 // prefab or asset; an item is "tag TAG", "off" (inactive), "complete" (Find gives only the children the table lists),
-// "at X Y Z" (position), "text TEXT" (label text), "Type.field=VALUE" (a component's setting, e.g. UIToggle.group=1),
+// "at X Y Z" (position), "Type.field=VALUE" (a component's setting, e.g. UIToggle.group=1),
 // "LIST METHOD" (the editor's wiring: a widget's event list, e.g. onClick, onChange, onFinished, calls METHOD of the first
 // script of the scene or prefab that has it) or the type names of its components. Clip lines: PARAMETER VALUE | SECONDS
 // [loop|hold] | EVENT EVENT(ARG) …, VALUE * for any but 0; an event fires at the clip's end, or at SECONDS in it if EVENT@SECONDS
@@ -58,7 +58,7 @@ public static class SceneTable
 		foreach(KeyValuePair<string, List<string>> kv in s_dictSection)
 		{
 			string[] arr = kv.Key.Split(new char[] { ' ' }, 3);
-			if(arr[0] != "asset" || arr.Length < 3 || !sBundle.Contains(arr[1])) continue;
+			if(arr[0] != "asset" || !sBundle.Contains(arr[1])) continue;
 			if(arr[2] == sName || (arr[2].EndsWith("*") && sName.StartsWith(arr[2].TrimEnd('*')))) return kv.Value;
 		}
 		return null;
@@ -67,7 +67,7 @@ public static class SceneTable
 	static UnityEngine.Object Make(List<string> lstLine, string sName)
 	{
 		if(lstLine == null) return null;
-		GameObject go = new GameObject(sName.Substring(sName.LastIndexOf('/') + 1));
+		GameObject go = new GameObject(sName);
 		Build(lstLine, go);
 		return go;
 	}
@@ -75,7 +75,6 @@ public static class SceneTable
 	/// <summary>Makes the lines' objects under the root (or as scene roots), their components, tags and places; "off" ones last.</summary>
 	static void Build(List<string> lstLine, GameObject goRoot)
 	{
-		if(lstLine == null) return;
 		List<GameObject> lstOff = new List<GameObject>();
 		List<KeyValuePair<GameObject, string>> lstWire = new List<KeyValuePair<GameObject, string>>();
 		foreach(string sLine in lstLine)
@@ -88,7 +87,6 @@ public static class SceneTable
 				if(sItem == "off") lstOff.Add(go);
 				else if(sItem == "complete") Engine.MarkComplete(go.transform);
 				else if(sItem.StartsWith("tag ")) go.tag = sItem.Substring(4);
-				else if(sItem.StartsWith("text ")) go.GetComponent<UILabel>().text = sItem.Substring(5);
 				else if(sItem.StartsWith("on") && sItem.Contains(" ")) lstWire.Add(new KeyValuePair<GameObject, string>(go, sItem));
 				else if(sItem.Contains("=")) Assign(go, sItem);
 				else if(sItem.StartsWith("at "))
@@ -109,7 +107,7 @@ public static class SceneTable
 		int nDot = sItem.IndexOf('.'), nEq = sItem.IndexOf('=');
 		Component c = go.GetComponent(TypeOf(sItem.Substring(0, nDot)));
 		string sMember = sItem.Substring(nDot + 1, nEq - nDot - 1);
-		System.Reflection.FieldInfo fi = c.GetType().GetField(sMember, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+		FieldInfo fi = c.GetType().GetField(sMember);
 		Type type = fi != null ? fi.FieldType : c.GetType().GetProperty(sMember).PropertyType;
 		object val = Convert.ChangeType(sItem.Substring(nEq + 1), type, CultureInfo.InvariantCulture);
 		if(fi != null) fi.SetValue(c, val);
@@ -124,7 +122,7 @@ public static class SceneTable
 		{
 			foreach(MonoBehaviour mb in goTop.GetComponentsInChildren<MonoBehaviour>(true))
 			{
-				if(mb.GetType().GetMethod(sMethod, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) continue;
+				if(mb.GetType().GetMethod(sMethod, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null) continue;
 				foreach(Component c in go.GetComponents<Component>())
 				{
 					FieldInfo fi = c.GetType().GetField(sList);
@@ -134,7 +132,6 @@ public static class SceneTable
 				}
 			}
 		}
-		throw new InvalidDataException("No " + sList + " list on " + go.name + " or no script of the table's objects has " + sMethod);
 	}
 
 	/// <summary>The object at the path, made with its parents where missing.</summary>
@@ -165,16 +162,14 @@ public static class SceneTable
 
 	static Type TypeOf(string sName)
 	{
-		Type type = typeof(MonoBehaviour).Assembly.GetType(sName) ?? typeof(MonoBehaviour).Assembly.GetType("UnityEngine." + sName);
-		if(type == null) throw new InvalidDataException("The table names an unknown component: " + sName);
-		return type;
+		return typeof(MonoBehaviour).Assembly.GetType(sName) ?? typeof(MonoBehaviour).Assembly.GetType("UnityEngine." + sName);
 	}
 
 	/// <summary>The clip a state parameter's value starts: its length and the events it fires, from [clips].</summary>
 	static Engine.Clip ClipFor(Animator anim, string sParam, int nValue)
 	{
 		string[] arrItem = null;
-		foreach(string sLine in Section("clips") ?? new List<string>())
+		foreach(string sLine in Section("clips"))
 		{
 			string[] arrKey = sLine.Split('|')[0].Trim().Split(' ');
 			if(arrKey[0] != sParam || (arrKey[1] == "*" ? nValue == 0 : arrKey[1] != nValue.ToString())) continue;

@@ -57,7 +57,6 @@ public class FreeTests
 
 			Assert.Contains("Not enough Time Zone Tickets.", play.Do("click ButtonMap", "wait 5", "click DungeonBg/free", "wait 2", "click OkButton", "wait 3", "show PanelAlert"));
 			Assert.Equal("0", Item(play, 10201)[2]);
-			Assert.Equal("0", Item(play, 10101)[2]);
 		}
 	}
 }

@@ -54,10 +54,9 @@ public sealed class Play : IDisposable
 	}
 
 	/// <summary>Starts the game and signs in: "Intro" until "Image Button" shows, then the tap on BG that opens "main".</summary>
-	public string SignIn()
+	public void SignIn()
 	{
-		Do("wait 10");
-		return Do("click BG", "wait 5");
+		Do("wait 10", "click BG", "wait 5");
 	}
 
 	public void Dispose()

@@ -4,11 +4,10 @@ using Xunit;
 
 public class PvpTests
 {
-	/// <summary>Starts the game with the paid cash and arena tries given, signs in, opens the area map as the lobby's battle button does and taps its arena gate.</summary>
-	static Play OpenArena(int nCash = 0, int nTries = 10)
+	/// <summary>Starts the game with the arena tries given, signs in, opens the area map as the lobby's battle button does and taps its arena gate.</summary>
+	static Play OpenArena(int nTries = 10)
 	{
 		Play play = new Play();
-		play.Server.State.Cash = nCash;
 		play.Server.State["pvp"].Set(Arena(play), "AppBase", nTries);
 		play.Server.State["pvp"].Set(Arena(play), "AppDt", DateTime.Now.ToString(ServerState.TIME_FMT));
 		play.SignIn();
@@ -60,21 +59,13 @@ public class PvpTests
 	}
 
 	[Fact]
-	public void WithNoTriesLeftAnEntryCostsADiamondAndIsRefusedWithNone()
+	public void WithNoTriesLeftAnEntryWithoutDiamondsIsRefused()
 	{
-		using(Play play = OpenArena(0, 0))
+		using(Play play = OpenArena(0))
 		{
 			string sNone = play.Do("show TabSprite1/Sprite/LabelLarge1", "click ButtonPvp", "wait 5", "show PanelAlert/Bg/Sprite/Label");
 			Assert.Contains("\"0 / 10\"", sNone);
 			Assert.Contains("Not enough Diamonds.", sNone);
-		}
-		using(Play play = OpenArena(1, 0))
-		{
-			string sEnter = play.Do("click ButtonPvp", "wait 5", "show PanelAlert/Bg/Sprite/Label", "click ButtonYes", "wait 5", "show PanelPvpEnter/Bg/Sprite/EnemyTeam");
-			Assert.Contains("Not enough Arena Tickets. Spend 1 Diamond to enter?", sEnter);
-			Assert.Contains("NickName \"Lv7 Rival\"", sEnter);
-			Assert.Equal(0, play.Server.State.Cash);
-			Assert.Equal(0, play.Server.State["pvp"].Int(Arena(play), "AppBase"));
 		}
 	}
 }

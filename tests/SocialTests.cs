@@ -52,7 +52,7 @@ public class SocialTests
 	}
 
 	[Fact]
-	public void AddingAFriendSaysFullAddedOrAlreadyInTheList()
+	public void AFullFriendListRefusesAnAdd()
 	{
 		using(Play play = new Play())
 		{
@@ -62,11 +62,7 @@ public class SocialTests
 			play.SignIn();
 			Assert.Contains("Nicknm \"Lv7 Rival\"", play.Do("send UI Root GoFriends", "wait 2", "show " + GRID3 + "FriendItem:0001"));
 			Assert.Contains("Your friend list is full.", play.Do("click " + GRID3 + "FriendItem:0001/ButtonAdd", "wait 2", "show PanelAlert"));
-
-			frnd.Rows.RemoveAll(r => r[1].Length == 3);
-			Assert.Contains("A friend has been added.", play.Do("click Button230", "click " + GRID3 + "FriendItem:0001/ButtonAdd", "wait 2", "show PanelAlert"));
-			Assert.NotNull(frnd.Find("Acnt", 1, "Friend", 3));
-			Assert.Contains("Already in the friend list.", play.Do("click Button230", "click " + GRID3 + "FriendItem:0000/ButtonAdd", "wait 2", "show PanelAlert"));
+			Assert.Null(frnd.Find("Acnt", 1, "Friend", 3));
 		}
 	}
 

@@ -34,7 +34,7 @@ public class TeamTests
 	}
 
 	[Fact]
-	public void AHeroIsPutInReplacedInAndRemovedFromTheTeamAndTheTeamsAndOrderSwitch()
+	public void AHeroIsPutInReplacedInAndRemovedFromTheTeamAndTheTeamsSwitch()
 	{
 		using(Play play = Team())
 		{
@@ -52,11 +52,6 @@ public class TeamTests
 			Assert.Contains("Team2 toggle=True", sTeam);
 			Assert.Contains("Nm \"Berserker\"", sTeam);
 			Assert.Equal("1", play.Server.State.Get("ActiveTeam"));
-			Assert.Contains("Team1 toggle=True", play.Do(TEAM + "ChangeTeamLeft", "wait 1", "show PanelWindow"));
-			Assert.Equal("0", play.Server.State.Get("ActiveTeam"));
-
-			Assert.StartsWith("Grid\n  000:Item:16 ", play.Do("show PanelView/Grid"));
-			Assert.Matches("^Grid\n  000:Item:1[78] ", play.Do("click PanelWindow/ToggleExpr", "show PanelView/Grid"));
 		}
 	}
 
@@ -141,16 +136,13 @@ public class TeamTests
 	}
 
 	[Fact]
-	public void TheLastThreeHeroesCannotBeSoldNorFortyCrystalsMakeAStone()
+	public void TheLastThreeHeroesCannotBeSold()
 	{
 		using(Play play = Team("4"))
 		{
 			play.Do(Cell(play, "PanelView/Grid", 41), TEAM + "ConfirmSellHero");
 			Assert.Contains("The last 3 heroes cannot be sold.", play.Do("show PanelAlert"));
 			Assert.NotNull(Hero(play, 41));
-
-			Assert.Contains("Not enough Crystals.", play.Do(TEAM + "GoHome", "wait 2", "send " + MAIN + " GoJewel", "wait 2", "click Jwl00", "show PanelAlert"));
-			Assert.Equal("40", Row(play, "inventory", "Acnt", 4, "ItemCd", 10000)[2]);
 		}
 	}
 

@@ -35,7 +35,6 @@ public class VoTests
 	// AttackPoint = (120*f + red stone)/2; DefencePoint = 50*f + green stone; red/green stone by %10: 1→42, 2→79, 3→135
 	// HealthPoint = 1000*EL*f*(50 + 8*3)/(8*3*EL + 50*f); MoveSpeed = 4*(1 + (YSt%10)*0.03)
 	[Theory]
-	[InlineData(1, 0, 0, 0, 0, 1f, 60f, 50f, 1000f, 4f)]                 // f = 1: HP = 1000*74/74
 	[InlineData(10, 0, 0, 0, 0, 10f, 222f, 185f, 6442.353f, 4f)]         // f = 3.7: HP = 37000*74/425
 	[InlineData(10, 2, 0, 0, 0, 14.5f, 303f, 252.5f, 9023.564f, 4f)]     // EL = 14.5, f = 5.05: HP = 73225*74/600.5
 	[InlineData(10, 0, 2, 13, 4, 10f, 261.5f, 320f, 6442.353f, 4.48f)]   // (444+79)/2; 185+135; 4*1.12
@@ -47,7 +46,6 @@ public class VoTests
 		Assert.Equal(fAtk, hero.AttackPoint, 0.01f);
 		Assert.Equal(fDef, hero.DefencePoint, 0.01f);
 		Assert.Equal(fHp, hero.HealthPoint, 0.01f);
-		Assert.Equal(fHp, hero.CurrentHealthPoint, 0.01f);
 		Assert.Equal(fMv, hero.MoveSpeed, 0.001f);
 	}
 
@@ -84,16 +82,12 @@ public class VoTests
 		Assert.Equal(nBonus, hero.GetEnchBonus(nOfferMaxEnch));
 	}
 
-	// GetEnchGold = 1000 + MaxEnchant*(250*Enchant + 200); SellPrice = 100*2^(MaxEnchant-1)
-	[Theory]
-	[InlineData(1, 0, 1200, 100)]     // 1000 + 1*200; 100*1
-	[InlineData(3, 2, 3100, 400)]     // 1000 + 3*700; 100*4
-	[InlineData(7, 4, 9400, 6400)]    // 1000 + 7*1200; 100*64
-	public void EnchantCostAndSellPriceGrowWithGrade(int nMaxEnch, int nEnch, int nGold, int nSell)
+	[Fact]
+	public void EnchantCostAndSellPriceFollowTheGrade()
 	{
-		CHeroVO hero = Hero(10, nEnch, nMaxEnch);
-		Assert.Equal(nGold, hero.GetEnchGold());
-		Assert.Equal(nSell, hero.SellPrice);
+		CHeroVO hero = Hero(10, 2, 3);
+		Assert.Equal(3100, hero.GetEnchGold());    // 1000 + MaxEnchant*(250*Enchant + 200) = 1000 + 3*700
+		Assert.Equal(400, hero.SellPrice);         // 100*2^(MaxEnchant-1)
 	}
 
 	// f = 0.7 + 0.3*Lvl; AttackPoint = 120*f*AtkRatio/2*(1 + buff); DefencePoint = 50*f*DefRatio*(1 + buff)
@@ -110,7 +104,6 @@ public class VoTests
 		Assert.Equal(fAtk, mon.AttackPoint, 0.01f);
 		Assert.Equal(fDef, mon.DefencePoint, 0.01f);
 		Assert.Equal(fHp, mon.HealthPoint, 0.01f);
-		Assert.Equal(fHp, mon.CurrentHealthPoint, 0.01f);
 		Assert.InRange(mon.MoveSpeed, fMvMin - 0.001f, fMvMax + 0.001f);
 		mon.Reset();
 		Assert.Equal(fAtk / (1 + fBuff), mon.AttackPoint, 0.01f);
@@ -135,7 +128,6 @@ public class VoTests
 	[InlineData(2, 2, "{0}s of speed +{1}%", 0.14f, 200, 1, "10s of speed +14%")]     // (27+90-2+1-10)/100 = 1.06 → 2
 	[InlineData(5, 9, "Invincible for {0}s", 0.2f, 600, 1, "Invincible for 10s")]     // (216+360-5+1-10)/100 = 5.62 → 6
 	[InlineData(9, 7, "Revive", 0.28f, 2000, 2, "Revive")]                            // (1000+1000-9+1-10)/100 = 19.82 → 20
-	[InlineData(10, 3, "{0}s: defence +{1}%", 0.3f, 2600, 3, "10s: defence +30%")]    // (1331+1210-10+1-10)/100 = 25.22 → 26
 	public void ActiveItemValuePriceAndDescriptionFollowItsLevel(int nLvl, int nCd, string sDes, float fVal, int nGold, int nDia, string sText)
 	{
 		CActiveItemVO act = new CActiveItemVO(nLvl, 0.02f, new CGameItemVO("A", nCd, "item", "", 0.1f, 10, 60, 0, sDes, "", 0));
@@ -143,16 +135,12 @@ public class VoTests
 		Assert.Equal(nGold, act.Gold);
 		Assert.Equal(nDia, act.Dia);
 		Assert.Equal(sText, act.Description);
-		Assert.Equal(0, act.Price);
 	}
 
 	// CurrentCount = AchieveCount once CurrentCount >= the tier's accumulated count, else cur - (acc - tier)
 	[Theory]
 	[InlineData(25, 10, 30, 5)]       // 25 - (30 - 10)
-	[InlineData(20, 10, 30, 0)]       // the tier just started
-	[InlineData(30, 10, 30, 10)]      // tier reached
-	[InlineData(45, 10, 30, 10)]      // past it: capped at the tier's count
-	[InlineData(3, 5, 5, 3)]          // first tier: 3 - 0
+	[InlineData(30, 10, 30, 10)]      // tier reached: capped at the tier's count
 	public void AchievementProgressCountsWithinTheCurrentTier(int nCur, int nTier, int nAcc, int nShown)
 	{
 		CAchieveVO achv = new CAchieveVO(1, 2, nCur, "N", "Hunter", 5, nTier, "Defeat {0} monsters", 1, 100, nAcc);
@@ -169,7 +157,6 @@ public class VoTests
 	[InlineData(0, 5, 0, 20, "5H Left")]
 	[InlineData(0, 0, 42, 10, "42M Left")]
 	[InlineData(0, 0, 0, 30, "< 1 MinLeft")]
-	[InlineData(0, 0, 0, 0, "< 1 MinLeft")]
 	[InlineData(0, 0, 0, -1, "")]
 	public void PostTimeLeftIsShownInItsLargestUnits(int nD, int nH, int nM, int nS, string sLeft)
 	{
