@@ -26,9 +26,6 @@ public class EventDelegate
 		m_sMethod = methodName;
 	}
 
-	public MonoBehaviour target { get { return m_target as MonoBehaviour; } }
-	public string methodName { get { return m_sMethod; } }
-
 	/// <summary>False once the target object is destroyed.</summary>
 	public bool isValid
 	{

@@ -5,5 +5,5 @@ using UnityEngine;
 public class UIAnchor : MonoBehaviour
 {
 	public GameObject container;
-	public Vector2 relativeOffset = Vector2.zero;
+	public Vector2 relativeOffset;
 }

@@ -30,10 +30,9 @@ public class UIButton : UIButtonColor
 
 	protected override void OnStateChanged()
 	{
-		base.OnStateChanged();
 		UISprite sprite = GetComponent<UIWidget>() as UISprite;
 		if (sprite == null) return;
-		string sName = state == State.Disabled ? disabledSprite : state == State.Pressed ? pressedSprite : state == State.Hover ? hoverSprite : normalSprite;
+		string sName = state == State.Disabled ? disabledSprite : normalSprite;
 		if (!string.IsNullOrEmpty(sName)) sprite.spriteName = sName;
 	}
 

@@ -7,13 +7,12 @@ public class UILabel : UIWidget
 	public enum Effect
 	{
 		None,
-		Shadow,
 		Outline,
 	}
 
 	public string text = "";
-	public int fontSize = 16;
-	public Effect effectStyle = Effect.None;
-	public Color effectColor = Color.black;
-	public Vector2 effectDistance = Vector2.one;
+	public int fontSize;
+	public Effect effectStyle;
+	public Color effectColor;
+	public Vector2 effectDistance;
 }

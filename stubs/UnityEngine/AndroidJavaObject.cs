@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.AndroidJavaObject/AndroidJavaClass: "currentActivity" of com.unity3d.player.UnityPlayer stands in
 // for the Mobblo SDK's Android side. SendMsg(cmd, json) posts the command to the portal stand-in at GAME_SERVER (form fields:
-// the JSON's keys and values plus cmd; /SDKApi.ashx for AddUserFriend, /GDKApi.ashx otherwise) and, as the SDK does,
+// the JSON's keys and values plus cmd to /GDKApi.ashx) and, as the SDK does,
 // answers on a later frame with GameObject.Find(obj).SendMessage(method, reply) when the JSON names obj and method.
 using System;
 using System.Collections.Generic;
@@ -9,17 +9,13 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-	public class AndroidJavaObject : IDisposable
+	public class AndroidJavaObject
 	{
 		static HttpClient s_http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
-		protected string m_sClass;
-
-		public AndroidJavaObject(string className, params object[] args) { m_sClass = className; }
-
+		/// <summary>SendMsg (the only method the game calls this way): the command posted, the answer sent back later.</summary>
 		public void Call(string methodName, params object[] args)
 		{
-			if (methodName != "SendMsg") return;
 			Dictionary<string, string> dict = Params((string)args[1]);
 			string sReply = Post((string)args[0], dict);
 			if (dict.TryGetValue("obj", out string sObj) && dict.TryGetValue("method", out string sMethod))
@@ -29,29 +25,26 @@ namespace UnityEngine
 				});
 		}
 
-		/// <summary>SendMsgBool: the portal's answer read as a yes/no (its "data" Y or true).</summary>
+		/// <summary>SendMsgBool (the only method the game calls this way, T bool): the portal's answer read as a yes/no (its "data" Y or true).</summary>
 		public T Call<T>(string methodName, params object[] args)
 		{
 			string sReply = Post((string)args[0], Params((string)args[1]));
-			object o = null;
-			if (typeof(T) == typeof(bool)) {
-				try {
-					string s = JsonDocument.Parse(sReply).RootElement.GetProperty("data").ToString();
-					o = s == "Y" || s.Equals("true", StringComparison.OrdinalIgnoreCase);
-				}
-				catch (Exception) {
-					o = false;
-				}
+			bool b;
+			try {
+				string s = JsonDocument.Parse(sReply).RootElement.GetProperty("data").ToString();
+				b = s == "Y" || s.Equals("true", StringComparison.OrdinalIgnoreCase);
 			}
-			return o == null ? default(T) : (T)o;
+			catch (Exception) {
+				b = false;
+			}
+			return (T)(object)b;
 		}
 
+		/// <summary>"currentActivity", the only field the game asks for.</summary>
 		public T GetStatic<T>(string fieldName)
 		{
-			return (T)(object)new AndroidJavaObject(fieldName);
+			return (T)(object)new AndroidJavaObject();
 		}
-
-		public void Dispose() { }
 
 		static Dictionary<string, string> Params(string sJson)
 		{
@@ -67,7 +60,7 @@ namespace UnityEngine
 		{
 			Dictionary<string, string> form = new Dictionary<string, string>(dict);
 			form["cmd"] = sCmd;
-			string sUrl = WWW.ServerUrl(sCmd == "AddUserFriend" ? "http://portal/SDKApi.ashx" : "http://portal/GDKApi.ashx");
+			string sUrl = WWW.ServerUrl("http://portal/GDKApi.ashx");
 			try {
 				using (HttpResponseMessage res = s_http.PostAsync(sUrl, new FormUrlEncodedContent(form)).Result)
 					return res.Content.ReadAsStringAsync().Result;
@@ -80,6 +73,6 @@ namespace UnityEngine
 
 	public class AndroidJavaClass : AndroidJavaObject
 	{
-		public AndroidJavaClass(string className) : base(className) { }
+		public AndroidJavaClass(string className) { }
 	}
 }

@@ -30,8 +30,6 @@ namespace UnityEngine
 
 		public void SetBool(string name, bool value) { Set(name, value ? 1f : 0f); }
 		public void SetInteger(string name, int value) { Set(name, value); }
-		public void SetFloat(string name, float value) { Set(name, value); }
-		public void SetTrigger(string name) { Set(name, 1f); }
 		public bool GetBool(string name) { return Get(name) != 0f; }
 
 		float Get(string name) { return m_dictParam.TryGetValue(name, out float f) ? f : 0f; }
@@ -58,9 +56,7 @@ namespace UnityEngine
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
-			string sState = m_clip != null ? m_clip.sState : "Base Layer.Idle";
-			float fLen = m_clip != null && m_clip.fLength > 0f ? m_clip.fLength : 1f;
-			return new AnimatorStateInfo { m_sName = sState, nameHash = StringToHash(sState), normalizedTime = m_fTime / fLen, length = fLen };
+			return new AnimatorStateInfo { nameHash = StringToHash(m_clip != null ? m_clip.sState : "Base Layer.Idle") };
 		}
 
 		internal override void EngineUpdate()
@@ -100,12 +96,6 @@ namespace UnityEngine
 
 	public struct AnimatorStateInfo
 	{
-		internal string m_sName;
-
 		public int nameHash;
-		public float normalizedTime;
-		public float length;
-
-		public bool IsName(string name) { return name == m_sName || m_sName.EndsWith("." + name); }
 	}
 }

@@ -16,8 +16,6 @@ namespace UnityEngine
 			return Assets.Get(m_dict, name, type, () => Engine.BundleAsset != null ? Engine.BundleAsset(m_sName, name, type) : null);
 		}
 
-		public Object Load(string name) { return Load(name, typeof(Object)); }
-
 		public void Unload(bool unloadAllLoadedObjects) { m_dict.Clear(); }
 	}
 

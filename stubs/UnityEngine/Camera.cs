@@ -7,8 +7,6 @@ namespace UnityEngine
 	{
 		public float fieldOfView = 60f;
 		public float orthographicSize = 5f;
-		public bool orthographic;
-		public float depth;
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
 
 		/// <summary>The first enabled camera tagged "MainCamera" on an active object, or null.</summary>
@@ -24,20 +22,16 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>World units per pixel at distance 1 (perspective) or at any distance (orthographic).</summary>
+		/// <summary>World units per pixel at distance 1 (a perspective camera: none here is orthographic).</summary>
 		float Unit
 		{
-			get
-			{
-				float fHalf = orthographic ? orthographicSize : (float)Math.Tan(fieldOfView * Math.PI / 360.0);
-				return fHalf / (Screen.height / 2f);
-			}
+			get { return (float)Math.Tan(fieldOfView * Math.PI / 360.0) / (Screen.height / 2f); }
 		}
 
 		public Vector3 WorldToScreenPoint(Vector3 position)
 		{
 			Vector3 v = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-			float f = orthographic ? 1f : Math.Max(v.z, 0.01f);
+			float f = Math.Max(v.z, 0.01f);
 			return new Vector3(Screen.width / 2f + v.x / f / Unit, Screen.height / 2f + v.y / f / Unit, v.z);
 		}
 

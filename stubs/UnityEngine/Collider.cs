@@ -65,15 +65,6 @@ namespace UnityEngine
 		internal override Vector3 LocalHalf { get { return size / 2f; } }
 	}
 
-	public class SphereCollider : Collider
-	{
-		public Vector3 center = Vector3.zero;
-		public float radius = 0.5f;
-
-		internal override Vector3 LocalCenter { get { return center; } }
-		internal override Vector3 LocalHalf { get { return new Vector3(radius, radius, radius); } }
-	}
-
 	public class CharacterController : Collider
 	{
 		public Vector3 center = Vector3.zero;
@@ -89,10 +80,10 @@ namespace UnityEngine
 		public Vector3 velocity = Vector3.zero;
 		public bool isKinematic;
 
-		/// <summary>The velocity change of a body of mass 1: a force or acceleration acts over one 0.02 s physics step of Unity's.</summary>
+		/// <summary>The velocity change of a body of mass 1: a force acts over one 0.02 s physics step of Unity's.</summary>
 		public void AddForce(Vector3 force, ForceMode mode)
 		{
-			velocity += mode == ForceMode.Force || mode == ForceMode.Acceleration ? force * 0.02f : force;
+			velocity += mode == ForceMode.Force ? force * 0.02f : force;
 		}
 
 		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }

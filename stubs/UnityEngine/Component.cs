@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine.Component: a part of a GameObject, reaching its object, siblings and messages.
-using System;
-
 namespace UnityEngine
 {
 	public class Component : Object
@@ -16,31 +14,20 @@ namespace UnityEngine
 			set { m_go.name = value; }
 		}
 
-		public string tag
-		{
-			get { return m_go.tag; }
-			set { m_go.tag = value; }
-		}
+		public string tag { get { return m_go.tag; } }
 
-		public bool CompareTag(string tag) { return m_go.CompareTag(tag); }
-
-		public Component GetComponent(Type type) { return m_go.GetComponent(type); }
 		public T GetComponent<T>() where T : Component { return m_go.GetComponent<T>(); }
-		public Component GetComponent(string type) { return m_go.GetComponent(type); }
 		public T GetComponentInChildren<T>() where T : Component { return m_go.GetComponentInChildren<T>(); }
 		public T[] GetComponents<T>() where T : Component { return m_go.GetComponents<T>(); }
 		public T[] GetComponentsInChildren<T>() where T : Component { return m_go.GetComponentsInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return m_go.GetComponentsInChildren<T>(includeInactive); }
 
 		public AudioSource audio { get { return m_go.audio; } }
 		public Camera camera { get { return m_go.camera; } }
 		public Collider collider { get { return m_go.collider; } }
 		public Rigidbody rigidbody { get { return m_go.rigidbody; } }
 
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { m_go.SendMessage(methodName, value, options); }
 		public void SendMessage(string methodName, object value) { m_go.SendMessage(methodName, value); }
 		public void SendMessage(string methodName) { m_go.SendMessage(methodName); }
-		public void SendMessage(string methodName, SendMessageOptions options) { m_go.SendMessage(methodName, options); }
 
 		/// <summary>Per-frame work of an engine component (animator, agent …), run by the frame loop.</summary>
 		internal virtual void EngineUpdate() { }

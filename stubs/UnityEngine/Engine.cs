@@ -3,8 +3,8 @@
 // Asset(name, type) gives a Resources asset and BundleAsset(bundle, name, type) an asset of a bundle (objects made inside
 // these two are prefabs, outside the scene; null gives a blank placeholder); ClipFor(animator, parameter, value) tells what
 // the clip a state parameter starts fires (null: nothing). Frames: LoadScene(name) swaps the level now; Step() runs one frame
-// of DeltaTime game seconds; Run(s) runs frames for s seconds. Input: Touch(point) or Tap(collider): pressed in the next
-// frame, released in the one after. Roots() lists the scene's root objects; QuitCalled tells Application.Quit was called.
+// of DeltaTime game seconds. Input: Tap(collider): pressed in the next frame, released in the one after. Roots() lists the
+// scene's root objects; QuitCalled tells Application.Quit was called.
 // GetComponent adds an absent component only of the engine's types (namespace UnityEngine; renderers never: they are art the table
 // gives) or of types marked [SceneHeld].
 using System;
@@ -37,19 +37,15 @@ namespace UnityEngine
 
 		public static void Step() { PlayerLoop.Step(); }
 
-		public static void Run(float seconds)
-		{
-			for (float t = 0f; t < seconds - DeltaTime * 0.5f; t += DeltaTime) PlayerLoop.Step();
-		}
-
-		/// <summary>A one-finger touch at the screen point during the next frame (touchCount 1, mouse button down and up).</summary>
-		public static void Touch(Vector3 screenPoint) { Input.s_v3Next = screenPoint; Input.s_bNext = true; }
-
-		/// <summary>A touch at the collider's screen point for the next frame; that frame, rays from the screen hit it at its position.</summary>
+		/// <summary>
+		/// A one-finger touch at the collider's screen point during the next frame (touchCount 1, mouse button down and up);
+		/// that frame, rays from the screen hit it at its position.
+		/// </summary>
 		public static void Tap(Collider collider)
 		{
 			Camera cam = Physics.CameraOf(collider);
-			Touch(cam != null ? cam.WorldToScreenPoint(collider.transform.position) : Vector3.zero);
+			Input.s_v3Next = cam != null ? cam.WorldToScreenPoint(collider.transform.position) : Vector3.zero;
+			Input.s_bNext = true;
 			Physics.s_colNext = collider;
 		}
 
@@ -57,9 +53,6 @@ namespace UnityEngine
 		{
 			return PlayerLoop.s_lstRoot.ConvertAll(t => t.gameObject);
 		}
-
-		/// <summary>A prefab object outside the scene, for the host's asset tables.</summary>
-		public static GameObject NewAsset(string name) { return new GameObject(name, true); }
 
 		/// <summary>From now on Find under the transform gives only children that exist.</summary>
 		public static void MarkComplete(Transform t) { t.m_bComplete = true; }

@@ -1,13 +1,13 @@
 // Stand-in for UnityEngine's small enums the game names.
 namespace UnityEngine
 {
-	public enum Space { World, Self }
+	public enum Space { Self }
 
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+	public enum ForceMode { Force, Impulse, VelocityChange }
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved }
 
-	public enum KeyCode { None = 0, Escape = 27 }
+	public enum KeyCode { Escape = 27 }
 }

@@ -19,11 +19,6 @@ namespace UnityEngine
 
 		public GameObject(string name) : this(name, PlayerLoop.s_nAsset > 0) { }
 
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type t in components) AddComponent(t);
-		}
-
 		internal GameObject(string name, bool bAsset)
 		{
 			m_sName = name;
@@ -50,8 +45,6 @@ namespace UnityEngine
 			set { m_sTag = value; PlayerLoop.s_nVer++; }
 		}
 
-		public bool CompareTag(string tag) { return m_sTag == tag; }
-
 		public bool activeSelf { get { return m_bActive; } }
 
 		public bool activeInHierarchy
@@ -71,7 +64,6 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type) { return PlayerLoop.GetComponent(this, type, true); }
 		public T GetComponent<T>() where T : Component { return (T)GetComponent(typeof(T)); }
-		public Component GetComponent(string type) { return PlayerLoop.GetComponent(this, type); }
 
 		public T GetComponentInChildren<T>() where T : Component { return (T)PlayerLoop.GetComponentInChildren(this, typeof(T)); }
 		public T[] GetComponents<T>() where T : Component { return PlayerLoop.GetComponents<T>(this, false, true); }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Input: the touch the host reports (Engine.Touch/Tap): pressed for one frame, released the next;
+// Stand-in for UnityEngine.Input: the touch the host reports (Engine.Tap): pressed for one frame, released the next;
 // no keys are ever down.
 namespace UnityEngine
 {
@@ -31,11 +31,8 @@ namespace UnityEngine
 
 		public static Vector3 mousePosition { get { return s_v3Pos; } }
 		public static int touchCount { get { return s_nState == 1 ? 1 : 0; } }
-		public static Touch[] touches { get { return s_nState == 1 ? new[] { GetTouch(0) } : new Touch[0]; } }
+		public static Touch[] touches { get { return s_nState == 1 ? new[] { new Touch { phase = TouchPhase.Began } } : new Touch[0]; } }
 
-		static Touch GetTouch(int index) { return new Touch { phase = TouchPhase.Began, position = s_v3Pos }; }
-
-		public static bool GetMouseButton(int button) { return s_nState == 1 && button == 0; }
 		public static bool GetMouseButtonDown(int button) { return s_nState == 1 && button == 0; }
 		public static bool GetMouseButtonUp(int button) { return s_nState == 2 && button == 0; }
 		public static bool GetKeyDown(KeyCode key) { return false; }
@@ -44,7 +41,6 @@ namespace UnityEngine
 	public struct Touch
 	{
 		public TouchPhase phase;
-		public Vector2 position;
 		public Vector2 deltaPosition;
 		public float deltaTime;
 	}

@@ -36,7 +36,7 @@ namespace UnityEngine
 	{
 	}
 
-	/// <summary>A running coroutine; yielding it waits until it ends.</summary>
+	/// <summary>A running coroutine.</summary>
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal IEnumerator m_e;
@@ -62,6 +62,5 @@ namespace UnityEngine
 		internal bool m_bDone;
 
 		public bool isDone { get { return m_bDone; } }
-		public float progress { get { return m_bDone ? 1f : 0f; } }
 	}
 }

@@ -12,25 +12,9 @@ namespace UnityEngine
 		public float speed = 3.5f;
 		public float stoppingDistance;
 		public float radius = 0.5f;
-		public bool updateRotation = true;
 
-		public Vector3 destination
-		{
-			get { return m_bPath ? m_v3Dest : transform.position; }
-			set { SetDestination(value); }
-		}
-
-		public bool hasPath { get { return m_bPath; } }
+		public Vector3 destination { get { return m_bPath ? m_v3Dest : transform.position; } }
 		public Vector3 velocity { get { return m_v3Vel; } }
-
-		public float remainingDistance
-		{
-			get
-			{
-				Vector3 d = m_v3Dest - transform.position;
-				return m_bPath ? new Vector3(d.x, 0f, d.z).magnitude : 0f;
-			}
-		}
 
 		/// <summary>Sets the goal and walks again (in Unity 4 also after Stop).</summary>
 		public bool SetDestination(Vector3 target)
@@ -46,9 +30,6 @@ namespace UnityEngine
 			m_bStopped = true;
 			m_v3Vel = Vector3.zero;
 		}
-
-		public void Stop() { Stop(false); }
-		public void Resume() { m_bStopped = false; }
 
 		public bool CalculatePath(Vector3 targetPosition, NavMeshPath path)
 		{
@@ -68,7 +49,7 @@ namespace UnityEngine
 			float fStep = speed * Time.deltaTime;
 			if (fStep > fLeft) fStep = fLeft;
 			transform.position = v3Pos + dir * fStep;
-			if (updateRotation) transform.rotation = Quaternion.LookRotation(dir);
+			transform.rotation = Quaternion.LookRotation(dir);
 			if (Time.deltaTime > 0f) m_v3Vel = dir * (fStep / Time.deltaTime);
 		}
 	}

@@ -38,22 +38,10 @@ namespace UnityEngine
 
 		public override int GetHashCode() { return m_nId; }
 
-		/// <summary>A copy of an asset (clip, material …); GameObjects and components are copied by Instantiate.</summary>
-		internal virtual Object CloneAsset()
-		{
-			Object o = (Object)MemberwiseClone();
-			o.m_nId = ++s_nLastId;
-			return o;
-		}
-
+		/// <summary>A copy of a prefab's object (the game passes a Transform), placed at the position and rotation.</summary>
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
-			return PlayerLoop.Instantiate(original, true, position, rotation);
-		}
-
-		public static Object Instantiate(Object original)
-		{
-			return PlayerLoop.Instantiate(original, false, Vector3.zero, Quaternion.identity);
+			return PlayerLoop.Instantiate((Component)original, position, rotation);
 		}
 
 		/// <summary>Destroys the object (a GameObject with its children and components) at the end of the frame, or t seconds later.</summary>

@@ -42,7 +42,7 @@ namespace UnityEngine
 			return s_lstCol.FindAll(c => c.enabled && c.gameObject.activeInHierarchy);
 		}
 
-		public static RaycastHit[] RaycastAll(Ray ray, float distance, int layerMask)
+		public static RaycastHit[] RaycastAll(Ray ray, float distance)
 		{
 			List<RaycastHit> lst = new List<RaycastHit>();
 			if (ray.m_cam != null) {
@@ -51,7 +51,6 @@ namespace UnityEngine
 				return lst.ToArray();
 			}
 			foreach (Collider c in Live()) {
-				if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
 				float f = c.Hit(ray);
 				if (f >= 0f && f <= distance) lst.Add(new RaycastHit { m_col = c, point = ray.GetPoint(f), distance = f });
 			}
@@ -59,17 +58,12 @@ namespace UnityEngine
 			return lst.ToArray();
 		}
 
-		public static RaycastHit[] RaycastAll(Ray ray, float distance) { return RaycastAll(ray, distance, -1); }
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
 		{
-			RaycastHit[] arr = RaycastAll(ray, distance, layerMask);
+			RaycastHit[] arr = RaycastAll(ray, distance);
 			hitInfo = arr.Length > 0 ? arr[0] : new RaycastHit();
 			return arr.Length > 0;
 		}
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray, out hitInfo, distance, -1); }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity, -1); }
 
 		static bool HasBody(Collider c) { return c is CharacterController || c.attachedRigidbody != null; }
 
@@ -133,8 +127,8 @@ namespace UnityEngine
 			m_cam = null;
 		}
 
-		public Vector3 origin { get { return m_v3Origin; } set { m_v3Origin = value; } }
-		public Vector3 direction { get { return m_v3Dir; } set { m_v3Dir = value.normalized; } }
+		public Vector3 origin { get { return m_v3Origin; } }
+		public Vector3 direction { get { return m_v3Dir; } }
 		public Vector3 GetPoint(float distance) { return m_v3Origin + m_v3Dir * distance; }
 	}
 
@@ -146,7 +140,6 @@ namespace UnityEngine
 		public float distance;
 
 		public Collider collider { get { return m_col; } }
-		public Transform transform { get { return m_col != null ? m_col.transform : null; } }
 	}
 
 	public struct LayerMask

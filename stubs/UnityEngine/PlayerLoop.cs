@@ -177,7 +177,6 @@ namespace UnityEngine
 
 		internal static Component AddComponent(GameObject go, Type type, bool bAwake)
 		{
-			if (type.IsAbstract) type = Concrete(type);
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c.m_go = go;
 			go.m_lstCmp.Add(c);
@@ -199,13 +198,6 @@ namespace UnityEngine
 			return mi != null && mi.DeclaringType != typeof(Component);
 		}
 
-		static Type Concrete(Type t)
-		{
-			if (t == typeof(Collider)) return typeof(BoxCollider);
-			if (t == typeof(Renderer)) return typeof(MeshRenderer);
-			return t;
-		}
-
 		/// <summary>
 		/// Whether GetComponent adds the type when absent: components the scene would hold are the engine's own
 		/// (namespace UnityEngine) and the stand-in kits' marked [SceneHeld]; the game's scripts are never added.
@@ -219,15 +211,7 @@ namespace UnityEngine
 		{
 			foreach (Component c in go.m_lstCmp) if (type.IsInstanceOfType(c) && Object.Alive(c)) return c;
 			// A renderer is art, held only where the table gives it: code that tests for one finds none elsewhere.
-			return bAdd && IsStandIn(type) && !typeof(Renderer).IsAssignableFrom(type) && type != typeof(Component) && type != typeof(MonoBehaviour) && type != typeof(Behaviour) && Object.Alive(go)
-				? AddComponent(go, type, true) : null;
-		}
-
-		internal static Component GetComponent(GameObject go, string type)
-		{
-			foreach (Component c in go.m_lstCmp) if (c.GetType().Name == type && Object.Alive(c)) return c;
-			Type t = typeof(Object).Assembly.GetType(type) ?? typeof(Object).Assembly.GetType("UnityEngine." + type);
-			return t != null ? GetComponent(go, t, true) : null;
+			return bAdd && IsStandIn(type) && !typeof(Renderer).IsAssignableFrom(type) && Object.Alive(go) ? AddComponent(go, type, true) : null;
 		}
 
 		internal static Component GetComponentInChildren(GameObject go, Type type)
@@ -338,10 +322,6 @@ namespace UnityEngine
 				Debug.LogError("Coroutine '" + name + "' couldn't be started! (" + mb.GetType().Name + ")");
 				return null;
 			}
-			if (!mb.m_go.activeInHierarchy) {
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
-				return null;
-			}
 			return StartCoroutine(mb, Call(mb, mi, arg) as IEnumerator, name);
 		}
 
@@ -363,7 +343,6 @@ namespace UnityEngine
 				return;
 			}
 			object o = co.m_e.Current;
-			if (o is IEnumerator) o = StartCoroutine(co.m_mb, (IEnumerator)o, null);
 			co.m_oWait = o;
 			if (o is WaitForSeconds) co.m_fUntil = Time.s_fTime + ((WaitForSeconds)o).m_fSeconds;
 		}
@@ -373,9 +352,7 @@ namespace UnityEngine
 			if (co.m_nFrame >= Time.s_nFrame) return false;
 			object o = co.m_oWait;
 			if (o is WaitForSeconds) return Time.s_fTime >= co.m_fUntil;
-			if (o is WWW) return ((WWW)o).isDone;
 			if (o is AsyncOperation) return ((AsyncOperation)o).isDone;
-			if (o is Coroutine) return ((Coroutine)o).m_bDone;
 			return true;
 		}
 
@@ -394,11 +371,10 @@ namespace UnityEngine
 
 		// ---------------------------------------------------------------- copies
 
-		/// <summary>A copy of a GameObject hierarchy (of a component's object) with its components; references inside it point into the copy.</summary>
-		internal static Object Instantiate(Object original, bool bPlace, Vector3 pos, Quaternion rot)
+		/// <summary>A copy of a component's GameObject hierarchy with its components; references inside it point into the copy.</summary>
+		internal static Object Instantiate(Component original, Vector3 pos, Quaternion rot)
 		{
-			if (!(original is GameObject) && !(original is Component)) return original.CloneAsset();
-			GameObject goSrc = original as GameObject ?? ((Component)original).m_go;
+			GameObject goSrc = original.m_go;
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
 			List<Component> lstOuter = s_lstDefer;
 			s_lstDefer = new List<Component>();
@@ -407,8 +383,8 @@ namespace UnityEngine
 			foreach (KeyValuePair<Object, Object> kv in map)
 				if (kv.Key is Component && !(kv.Key is Transform)) CopyFields(kv.Key, kv.Value, map);
 			Transform t = goDst.m_trnf;
-			t.localPosition = bPlace ? pos : goSrc.m_trnf.position;
-			t.localRotation = bPlace ? rot : goSrc.m_trnf.rotation;
+			t.localPosition = pos;
+			t.localRotation = rot;
 			EndDefer(lstOuter);
 			s_nVer++;
 			return map[original];
@@ -505,18 +481,10 @@ namespace UnityEngine
 
 		// ---------------------------------------------------------------- destruction
 
+		/// <summary>Destroys a GameObject (the only kind the game destroys) with its children and components.</summary>
 		internal static void DestroyNow(Object o)
 		{
-			if (!Object.Alive(o)) return;
-			if (o is GameObject) DestroyTree((GameObject)o, true);
-			else if (o is Transform) Debug.LogError("Can't destroy Transform component of '" + o.name + "'.");
-			else if (o is Component) {
-				Component c = (Component)o;
-				if (c is MonoBehaviour) Destroyed((MonoBehaviour)c);
-				c.m_bDestroyed = true;
-				c.m_go.m_lstCmp.Remove(c);
-			}
-			else o.m_bDestroyed = true;
+			if (Object.Alive(o)) DestroyTree((GameObject)o, true);
 		}
 
 		static void Destroyed(MonoBehaviour mb)

@@ -29,8 +29,8 @@ namespace UnityEngine
 			return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(h));
 		}
 
-		/// <summary>The rotation whose forward is `fwd` with its up as near `up` as can be.</summary>
-		public static Quaternion LookRotation(Vector3 fwd, Vector3 up)
+		/// <summary>The rotation whose forward is `fwd`, with no roll (its up as near the world's up as can be).</summary>
+		public static Quaternion LookRotation(Vector3 fwd)
 		{
 			Vector3 f = fwd.normalized;
 			if (f.sqrMagnitude < 1e-10f) return identity;
@@ -38,8 +38,6 @@ namespace UnityEngine
 			float pitch = (float)(-Math.Asin(Math.Max(-1f, Math.Min(1f, f.y))) * 180.0 / Math.PI);
 			return Euler(pitch, yaw, 0f);
 		}
-
-		public static Quaternion LookRotation(Vector3 fwd) { return LookRotation(fwd, Vector3.up); }
 
 		public Vector3 eulerAngles
 		{
@@ -75,9 +73,5 @@ namespace UnityEngine
 		}
 
 		public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
-		public static bool operator ==(Quaternion a, Quaternion b) { return a.x == b.x && a.y == b.y && a.z == b.z && a.w == b.w; }
-		public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
-		public override bool Equals(object o) { return o is Quaternion && this == (Quaternion)o; }
-		public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode() ^ z.GetHashCode() ^ w.GetHashCode(); }
 	}
 }

@@ -13,8 +13,6 @@ namespace UnityEngine
 		/// <summary>An int in [min, max), or min when max is not above it.</summary>
 		public static int Range(int min, int max) { return max > min ? s_rnd.Next(min, max) : min; }
 
-		public static float value { get { return (float)s_rnd.NextDouble(); } }
-
 		public static Vector2 insideUnitCircle
 		{
 			get

@@ -5,22 +5,6 @@ namespace UnityEngine
 {
 	public class Texture : Object
 	{
-		public int width;
-		public int height;
-	}
-
-	public class Texture2D : Texture
-	{
-		public Texture2D(int width, int height)
-		{
-			this.width = width;
-			this.height = height;
-		}
-
-		/// <summary>Keeps the image bytes; the size is not read from them.</summary>
-		public bool LoadImage(byte[] data) { m_arrData = data; return true; }
-
-		internal byte[] m_arrData;
 	}
 
 	public class Shader : Object
@@ -43,17 +27,10 @@ namespace UnityEngine
 		public Texture mainTexture;
 		public int renderQueue = 2000;
 
-		public Material(Shader shader) { this.shader = shader; }
-		public Material(Material source) : this(source.shader) { mainTexture = source.mainTexture; m_dictColor = new Dictionary<string, Color>(source.m_dictColor); }
-
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-
 		/// <summary>Every material here has a main colour.</summary>
-		public bool HasProperty(string propertyName) { return propertyName == "_Color" || m_dictColor.ContainsKey(propertyName); }
+		public bool HasProperty(string propertyName) { return m_dictColor.ContainsKey(propertyName); }
 		public Color GetColor(string propertyName) { return m_dictColor.TryGetValue(propertyName, out Color c) ? c : Color.black; }
 		public void SetColor(string propertyName, Color color) { m_dictColor[propertyName] = color; }
-
-		internal override Object CloneAsset() { return new Material(this) { m_sName = m_sName }; }
 	}
 
 	public class Renderer : Component
@@ -63,20 +40,15 @@ namespace UnityEngine
 		public bool enabled = true;
 
 		/// <summary>The renderer's own material (made on first use, as Unity does).</summary>
-		public Material material
-		{
-			get { return materials[0]; }
-			set { materials = new[] { value }; }
-		}
+		public Material material { get { return materials[0]; } }
 
 		public Material[] materials
 		{
 			get
 			{
-				if (m_arrMat == null) m_arrMat = new[] { new Material(Shader.Find("Diffuse")) { m_sName = name } };
+				if (m_arrMat == null) m_arrMat = new[] { new Material { m_sName = name } };
 				return m_arrMat;
 			}
-			set { m_arrMat = value; }
 		}
 	}
 

@@ -13,8 +13,6 @@ namespace UnityEngine
 			return Assets.Get(s_dict, path, systemTypeInstance, () => Engine.Asset != null ? Engine.Asset(path, systemTypeInstance) : null);
 		}
 
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
-
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { m_bDone = true }; }
 	}
 
@@ -36,16 +34,15 @@ namespace UnityEngine
 			return o;
 		}
 
-		/// <summary>A blank asset of the type: a prefab object (with the component asked for), a clip, a texture …</summary>
+		/// <summary>A blank asset of the type (the game asks for a Transform, a UIAtlas or an AudioClip): a prefab object with the component asked for, or a clip.</summary>
 		static Object Blank(string name, Type type)
 		{
-			if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) {
+			if (typeof(Component).IsAssignableFrom(type)) {
 				GameObject go = new GameObject(name, true);
-				if (typeof(Component).IsAssignableFrom(type) && type != typeof(Transform)) PlayerLoop.AddComponent(go, type, false);
+				if (type != typeof(Transform)) PlayerLoop.AddComponent(go, type, false);
 				return go;
 			}
-			if (type == typeof(Texture)) type = typeof(Texture2D);
-			Object o = type == typeof(Texture2D) ? new Texture2D(2, 2) : type == typeof(Material) ? new Material(Shader.Find("Diffuse")) : (Object)Activator.CreateInstance(type, true);
+			Object o = (Object)Activator.CreateInstance(type, true);
 			o.m_sName = name;
 			return o;
 		}
@@ -53,10 +50,8 @@ namespace UnityEngine
 		/// <summary>The asset as the type asked for: a prefab's Transform or component when a component type is asked.</summary>
 		static Object As(Object o, Type type)
 		{
-			GameObject go = o as GameObject ?? (o as Component)?.gameObject;
-			if (go == null || type == typeof(Object)) return o;
-			if (type == typeof(GameObject)) return go;
-			return PlayerLoop.GetComponent(go, type, true);
+			GameObject go = o as GameObject;
+			return go == null ? o : PlayerLoop.GetComponent(go, type, true);
 		}
 	}
 }

@@ -11,6 +11,5 @@ namespace UnityEngine
 		public static float time { get { return s_fTime; } }
 		public static float deltaTime { get { return Engine.DeltaTime * timeScale; } }
 		public static float realtimeSinceStartup { get { return s_fReal; } }
-		public static int frameCount { get { return s_nFrame; } }
 	}
 }

@@ -38,9 +38,7 @@ namespace UnityEngine
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 localEulerAngles { get { return m_qRot.eulerAngles; } set { m_qRot = Quaternion.Euler(value); } }
 
-		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
+		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
@@ -65,21 +63,11 @@ namespace UnityEngine
 
 		public void LookAt(Transform target) { LookAt(target.position); }
 
-		public void Rotate(Vector3 eulerAngles, Space relativeTo)
-		{
-			if (relativeTo == Space.Self) m_qRot = m_qRot * Quaternion.Euler(eulerAngles);
-			else rotation = Quaternion.Euler(eulerAngles) * rotation;
-		}
+		/// <summary>Turns the object about its own axes.</summary>
+		public void Rotate(Vector3 eulerAngles) { m_qRot = m_qRot * Quaternion.Euler(eulerAngles); }
 
-		public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles, Space.Self); }
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
-
-		public void Translate(Vector3 translation, Space relativeTo)
-		{
-			position += relativeTo == Space.Self ? rotation * translation : translation;
-		}
-
-		public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
+		/// <summary>Moves the object along its own axes (Space.Self, the only space the game names).</summary>
+		public void Translate(Vector3 translation, Space relativeTo) { position += rotation * translation; }
 
 		/// <summary>Setting it keeps the world position, rotation and scale, as Unity does.</summary>
 		public Transform parent

@@ -1,13 +1,8 @@
-// Stand-in for UnityEngine.Vector4: four floats (a clip region here).
+// Stand-in for UnityEngine.Vector4 (a clip region here): of its four floats only the w the game reads.
 namespace UnityEngine
 {
 	public struct Vector4
 	{
-		public float x;
-		public float y;
-		public float z;
 		public float w;
-
-		public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 	}
 }
