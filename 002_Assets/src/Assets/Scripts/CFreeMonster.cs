@@ -1462,15 +1462,6 @@ public class CFreeMonster : CCharacter
         m_animator.SetBool("IsAttack", m_bAttack);
     }
 
-    public void StopSummonAttack()
-    {
-        if (m_trnfTarget != null && m_trnfTarget != m_player.transform)
-        {
-            StopAttack();
-            m_trnfTarget = m_player.transform;
-        }
-    }
-
     public void HelpMe(bool bPlayer)
     {
         if (!m_bDead && !m_bLook && m_mon.Type != "X")

@@ -2468,7 +2468,7 @@ public class CAreaMap : MonoBehaviour
 		
 		trnfPnl.gameObject.SetActive(true);
 		
-		trnfMse5.Find("Toggle" + nLvl).GetComponent<UIToggle>().value = true;
+		trnfMse5.Find("Toggle" + nDiflty).GetComponent<UIToggle>().value = true;
 		
 		TweenScale twScl = trnfPnl.GetComponent<TweenScale>();
 		twScl.PlayForward();
@@ -2722,7 +2722,7 @@ public class CAreaMap : MonoBehaviour
 
 		CItemVO itemVO = null;
 
-		itemVO = CGameProxy.Instance.GetItemVO(m_nSelKeyItemCd) ?? new CItemVO(m_nSelKeyItemCd, string.Empty, 0);
+		itemVO = CGameProxy.Instance.GetItemVO(m_nSelKeyItemCd);
 
 		UISprite sprtKeyImg = trnfInr.Find("KeyBg/KeyIcon").GetComponent<UISprite>();
 		sprtKeyImg.spriteName = "freein_key" + (m_nSelKeyItemCd % 10100);

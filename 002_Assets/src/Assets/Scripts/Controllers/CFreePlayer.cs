@@ -29,7 +29,6 @@ public partial class CFreePlayer : CCharacter
 		int nCnt = int.Parse(sParam[1]);
 		
 		switch (sParam[0]) {
-			case "LargeGold":
 			case "SmallGold": 
 				m_nGold += nCnt;
 				ts = m_uiLblDropGold.transform.parent.Find ("Sprite").GetComponent<TweenScale>();
@@ -117,7 +116,7 @@ public partial class CFreePlayer : CCharacter
 				sTxt = "[FFA200]Bronze Key![-]";
 				break;
 		}
-		if (sMonType == "X" && ts != null) {
+		if (sMonType == "X") {
 			ts.ResetToBeginning();
 			ts.enabled = true;
 		}

@@ -36,7 +36,6 @@ public class CameraSmooth : MonoBehaviour
 	/// </summary>
 	public bool Org
 	{
-		get { return m_bOrg; }
 		set { m_bOrg = value; }
 	}
 

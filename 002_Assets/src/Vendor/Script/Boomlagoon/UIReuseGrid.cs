@@ -4,16 +4,11 @@ using UnityEngine;
 
 /// <summary>
 /// NGUI grid of reusable cells: holds a list of IReuseCellData and shows each through a cell,
-/// a child of this grid made from m_trnfCellPrf with an m_CellType component added.
+/// a child of this grid with an m_CellType component added.
 /// The data Index always follows its place in the list.
 /// </summary>
 public class UIReuseGrid : MonoBehaviour
 {
-	/// <summary>
-	/// The cell prefab (set in the scene; a blank object when none).
-	/// </summary>
-	public Transform m_trnfCellPrf;
-
 	/// <summary>
 	/// The cell component type, a UIReuseScrollViewCell.
 	/// </summary>
@@ -95,9 +90,7 @@ public class UIReuseGrid : MonoBehaviour
 
 	UIReuseScrollViewCell MakeCell()
 	{
-		Transform trnf = m_trnfCellPrf != null
-			? Instantiate(m_trnfCellPrf, transform.position, Quaternion.identity) as Transform
-			: new GameObject().transform;
+		Transform trnf = new GameObject().transform;
 		trnf.parent = transform;
 		trnf.localScale = Vector3.one;
 

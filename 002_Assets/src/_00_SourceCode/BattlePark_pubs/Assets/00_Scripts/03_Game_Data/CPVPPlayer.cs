@@ -13,7 +13,6 @@ public class CPVPPlayer : CCharacter {
 	private UISlider	m_slider;
 	private Transform	m_trnfChar;
 	private bool		m_bStart = true;
-	private AssetBundle	m_bundleSnds;
 
 	private bool		m_bMove;
 	private bool		m_bAttack;
@@ -66,12 +65,6 @@ public class CPVPPlayer : CCharacter {
 			m_heroVO.SkillMoveSpeed = 0.3f;
 			Init ();
 		}
-	}
-
-	public GameObject TargetMonster
-	{
-		get { return m_trgtMon; }
-		set { m_trgtMon = value; }
 	}
 
 	public float ReviseRange {
@@ -136,8 +129,6 @@ public class CPVPPlayer : CCharacter {
 		m_trnfTxtPrf = bundleEffs.Load ( "DmgText", typeof(Transform) ) as Transform;
 		m_trnfHealPrf = bundleEffs.Load ( "DmgHeal", typeof(Transform) ) as Transform;
 		m_trnfDmgPrf = bundleEffs.Load ( "DmgPlayer", typeof(Transform) ) as Transform;
-
-		m_bundleSnds = CGameProxy.Instance.GetAssetBundle ( "Sounds001.unity3d" );
 	}
 
 	void Start()
@@ -353,7 +344,7 @@ public class CPVPPlayer : CCharacter {
 	private void AttackMonster ( string sTyp, GameObject gmObj, float fRng )
 	{
 		if ( sTyp == "A" )
-			TargetMonster = gmObj;
+			m_trgtMon = gmObj;
 		else
 			m_trgtSkMon = gmObj;
 
@@ -406,7 +397,7 @@ public class CPVPPlayer : CCharacter {
 		}
 		else if ( m_heroVO.SkillType == "B" || m_heroVO.SkillType == "H" ) {
 			if ( m_heroVO.SkillType == "H" || Idx ( "DASC", m_heroVO.Stat ) > -1 ) {
-				TargetMonster = null;
+				m_trgtMon = null;
 				m_trgtSkMon = null;
 				m_navMeshAgent.Stop ( true );
 			}
@@ -475,7 +466,7 @@ public class CPVPPlayer : CCharacter {
 	/// <summary>공격 중지 : the opponent died ("StopAttack" from CPVPEnemy)</summary>
 	public void StopAttack()
 	{
-		TargetMonster = null;
+		m_trgtMon = null;
 		m_trgtSkMon = null;
 		CancelAttack();
 
@@ -581,7 +572,7 @@ public class CPVPPlayer : CCharacter {
 
 	public void Reset()
 	{
-		TargetMonster = null;
+		m_trgtMon = null;
 		m_trgtSkMon = null;
 
 		m_bDead = false;
@@ -865,7 +856,7 @@ public class CPVPPlayer : CCharacter {
 		m_heroVO.SelectedSkillIndex = -1;
 		m_animator.SetInteger ( "SkillIdx", m_heroVO.SelectedSkillIndex );
 		m_bSkill = false;
-		TargetMonster = null;
+		m_trgtMon = null;
 		m_trgtSkMon = null;
 		m_navMeshAgent.Stop ( true );
 
@@ -1033,11 +1024,6 @@ public class CPVPPlayer : CCharacter {
 			break;
 		case 4: // DeathVoice
 			audio.PlayOneShot ( m_heroVO.DeathVoice );
-			break;
-		case 50:
-		case 51:
-			Camera.main.audio.Stop();
-			audio.PlayOneShot ( m_bundleSnds.Load ( nSnd == 50 ? "001_dg_lose_001" : "001_dg_win_001", typeof(AudioClip) ) as AudioClip );
 			break;
 		}
 
