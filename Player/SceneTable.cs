@@ -1,6 +1,7 @@
 // The Player's table of what the game's scenes, Resources prefabs and bundle assets hold, and which events an
 // animation clip fires, read from table/*.txt (derived from the code's own look-ups; the scenes themselves are not
-// written). Sections: [scene NAME], [prefab NAME], [asset BUNDLE NAME] (NAME may end with *), [clips].
+// written). Sections: [scene NAME NAME …] (one section for several scenes that hold the same objects), [prefab NAME],
+// [asset BUNDLE NAME] (NAME may end with *), [clips].
 // Object lines: PATH | item | item …, PATH from a root in a scene and from the prefab's root ("." is the root) in a
 // prefab or asset; an item is "tag TAG", "off" (inactive), "complete" (Find gives only the children the table lists),
 // "at X Y Z" (position), "Type.field=VALUE" (a component's setting, e.g. UIToggle.group=1),
@@ -41,7 +42,7 @@ public static class SceneTable
 			}
 		}
 
-		Engine.Scene = sName => Build(Section("scene " + sName), null);
+		Engine.Scene = sName => Build(Scene(sName), null);
 		Engine.Asset = (sName, type) => Make(Section("prefab " + sName), sName);
 		Engine.BundleAsset = (sBundle, sName, type) => Make(Asset(sBundle, sName), sName);
 		Engine.ClipFor = ClipFor;
@@ -51,6 +52,13 @@ public static class SceneTable
 	{
 		List<string> lst;
 		return s_dictSection.TryGetValue(sKey, out lst) ? lst : null;
+	}
+
+	static List<string> Scene(string sName)
+	{
+		foreach(KeyValuePair<string, List<string>> kv in s_dictSection)
+			if(kv.Key.StartsWith("scene ") && Array.IndexOf(kv.Key.Split(' '), sName) > 0) return kv.Value;
+		return null;
 	}
 
 	static List<string> Asset(string sBundle, string sName)
