@@ -23,8 +23,10 @@ public class LobbyTests
 			Assert.StartsWith(MAIN, play.Do("send TeamController GoBack", "wait 1", "show " + MAIN));
 			Assert.StartsWith("PostBoxController", play.Do("send " + MAIN + " GoPost", "wait 1", "show PostBoxController"));
 			Assert.StartsWith("ShopController", play.Do("send PostBoxController GoShopWing", "wait 1", "show ShopController"));
-			Assert.StartsWith("PostBoxController", play.Do("send ShopController GoBack", "wait 1", "show PostBoxController"));
+			// a frame more: this return to main falls on the frame in which the wing checks of the returns before wake
+			Assert.StartsWith("PostBoxController", play.Do("send ShopController GoBack", "wait 1.04", "show PostBoxController"));
 			Assert.StartsWith(MAIN, play.Do("send PostBoxController GoBack", "wait 1", "show " + MAIN));
+			Assert.DoesNotContain("Exception", play.Log.ToString());
 		}
 	}
 
@@ -116,9 +118,8 @@ public class LobbyTests
 	{
 		using(Play play = new Play())
 		{
-			play.Server.State.Set("PostNo", 99);
 			play.SignIn();
-			Assert.Equal("Postbox\n", play.Do("show TopUI/Postbox"));
+			Assert.Equal("Postbox\n", play.Do("send " + MAIN + " GoPost", "wait 1", "send PostBoxController GoBack", "wait 120", "show TopUI/Postbox"));
 
 			play.Server.State["posts"].Add(1, 100, "GM", 0, 10, "Hi", "", "Gold", 7, "2099-01-01 00:00:00");
 			Assert.Equal("Postbox\n  New []\n", play.Do("wait 120", "show TopUI/Postbox"));

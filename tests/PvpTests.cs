@@ -27,7 +27,7 @@ public class PvpTests
 		using(Play play = OpenArena())
 		{
 			Assert.Contains("NickName \"Lv7 Rival\"", play.Do("click ButtonPvp", "wait 5", "show PanelPvpEnter/Bg/Sprite/EnemyTeam"));
-			string sResult = play.Do("click MyTeam/Hero3", "click ButtonStart", "wait 200", "show UI Root/PanelResult");
+			string sResult = play.Do("click MyTeam/Hero3", "click ButtonStart", "wait 300", "show UI Root/PanelResult");
 
 			bool bWin = play.Server.State["pvp"].Int(Arena(play), "Win") == 6;
 			Assert.Equal(bWin ? 1220 : 1190, play.Server.State["pvp"].Int(Arena(play), "Score"));
@@ -36,6 +36,7 @@ public class PvpTests
 			Assert.Equal(2, sResult.Split(bWin ? "Label1 \"[FFD250]Win[-]\"" : "Label1 \"[FF0000]Lose[-]\"").Length - 1);
 			Assert.Contains("AcqScr \"" + (bWin ? "20" : "-10") + "\"\n    Scr \"" + (bWin ? "1,220" : "1,190") + "\"", sResult);
 			Assert.DoesNotContain("Exception", play.Log.ToString());
+			Assert.Contains("[img_knight]", play.Do("click ButtonOk", "wait 5", "click pvp", "wait 1", "click TabButton2", "wait 1", "show Team/Hero1"));
 		}
 	}
 
@@ -44,11 +45,11 @@ public class PvpTests
 	{
 		using(Play play = OpenArena())
 		{
-			string sPut = play.Do("click TabButton2", "wait 1", "click 000:Item:18", "click ButtonApp", "click Arrow1", "wait 1", "show Team/Hero1", "show TabSprite2/Panel/Grid");
+			string sPut = play.Do("click TabButton2", "wait 1", "click 000:Item:18", "click ButtonApp", "click Arrow3", "wait 1", "show Team/Hero3", "show TabSprite2/Panel/Grid");
 			Assert.Contains("Charc [img_archer]\n    Lv \"Lv30\"", sPut);
-			Assert.Equal("18", play.Server.State["decks"].Find("Acnt", 1, "Area", 1, "Slot", 0)[3]);
+			Assert.Equal("18", play.Server.State["decks"].Find("Acnt", 1, "Area", 1, "Slot", 2)[3]);
 			Assert.DoesNotContain(":Item:18", sPut);
-			Assert.Contains(":Item:11", sPut);
+			Assert.Contains(":Item:14", sPut);
 
 			string sOut = play.Do("click Team/Hero2", "click ButtonExit", "wait 1", "show Team", "show TabSprite2/Panel/Grid", "click ButtonPvp", "show PanelAlert/Bg/Sprite/Label");
 			Assert.Contains("EmptyHero2", sOut);

@@ -99,10 +99,10 @@ public partial class Commands
 		T("usegoods").Set(use, "EndDate", (dtFrom > DateTime.Now ? dtFrom : DateTime.Now).AddHours(int.Parse(gds[5])).ToString(ServerState.TIME_FMT));
 	}
 
-	/// <summary>newest post number | nPost | POST… Z | serverTime</summary>
+	/// <summary>newest post number | nPost | POST… Z | serverTime; the account's PostNo (the newest post seen) becomes the newest post listed</summary>
 	void GetPostBoxList()
 	{
-		AddPostRows();
+		SetAcnt("PostNo", Math.Max(AcntInt("PostNo"), AddPostRows()));
 		m_rows.Add(Now());
 	}
 
@@ -133,16 +133,17 @@ public partial class Commands
 		m_rows.Add(string.Join("`", rcpt));
 	}
 
-	/// <summary>newest post number | nPost | POST (regNo, sender, itemCd, cnt, msg, etc, seconds left, itemName, expireDate)… Z, newest first; expired posts left out</summary>
-	void AddPostRows()
+	/// <summary>newest post number | nPost | POST (regNo, sender, itemCd, cnt, msg, etc, seconds left, itemName, expireDate)… Z, newest first; expired posts left out. Returns the newest post listed (0: none).</summary>
+	int AddPostRows()
 	{
 		Table p = T("posts");
 		List<string[]> posts = p.Where("Acnt", m_lnAcntNo);
 		m_rows.Add(posts.Select(r => p.Int(r, "RegNo")).DefaultIfEmpty(0).Max().ToString());
 		DateTime dtNow = DateTime.Now;
-		AddList(posts.Select(r => new { r, dt = DateTime.ParseExact(p.Get(r, "Expire"), ServerState.TIME_FMT, CultureInfo.InvariantCulture) })
-			.Where(x => x.dt > dtNow).OrderByDescending(x => p.Int(x.r, "RegNo"))
-			.Select(x => Row(x.r[1], x.r[2], x.r[3], x.r[4], x.r[5], x.r[6], (int)(x.dt - dtNow).TotalSeconds, x.r[7], x.r[9])).ToList(), true);
+		var listed = posts.Select(r => new { r, dt = DateTime.ParseExact(p.Get(r, "Expire"), ServerState.TIME_FMT, CultureInfo.InvariantCulture) })
+			.Where(x => x.dt > dtNow).OrderByDescending(x => p.Int(x.r, "RegNo")).ToList();
+		AddList(listed.Select(x => Row(x.r[1], x.r[2], x.r[3], x.r[4], x.r[5], x.r[6], (int)(x.dt - dtNow).TotalSeconds, x.r[7], x.r[9])).ToList(), true);
+		return listed.Select(x => p.Int(x.r, "RegNo")).DefaultIfEmpty(0).Max();
 	}
 
 	/// <summary>

@@ -526,9 +526,12 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>The Start pass also starts the behaviours that a Start call creates, as the Unity player does.</summary>
 		static void EachScript(string name, bool bStart)
 		{
-			foreach (MonoBehaviour mb in s_lstBhv.ToArray()) {
+			List<MonoBehaviour> lst = bStart ? s_lstBhv : new List<MonoBehaviour>(s_lstBhv);
+			for (int i = 0; i < lst.Count; i++) {
+				MonoBehaviour mb = lst[i];
 				if (!mb.m_bAwoken || !mb.m_bEnabled || !IsActive(mb)) continue;
 				if (bStart) {
 					if (mb.m_bStarted) continue;

@@ -134,7 +134,7 @@ public class CPVPStage : MonoBehaviour
 		}
 		else
 		{
-			m_arrHero = CGameProxy.Instance.PvpDeck;
+			m_arrHero = (CHeroVO[])CGameProxy.Instance.PvpDeck.Clone();
 			m_arrEnemy = enmyHeroList;
 
 			// 적용중인 수동 아이템 확인해서 PVP덱에 적용
