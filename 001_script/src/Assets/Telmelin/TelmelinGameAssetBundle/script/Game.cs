@@ -107,7 +107,7 @@ namespace SolnoNex
                                 mDicParam.Add("code", "1.3.1");
                             }
                             // 서버에서 식별자, 클라이언트 버전 nullcheck
-                            mDicParam.Add("platform", "android");
+                            Params("platform", "android");
 
                             setServerParams(sCmd);
                             result = GetApiResult("http://api.gameportal.example/GDKApi.ashx");
@@ -201,7 +201,7 @@ namespace SolnoNex
         /// <param name="sCmd">명령 문자</param>
         private void setServerParams(string sCmd)
         {
-            mDicParam.Add("cmd", sCmd);
+            Params("cmd", sCmd);
 
             long timestamp = DateTime.Now.Ticks;
             Params("timestamp", "" + timestamp);
