@@ -25,6 +25,13 @@ namespace UnityEngine
 			m_lstCo.RemoveAll(co => co.m_bDone);
 		}
 
+		/// <summary>Stops the coroutine that runs that iterator.</summary>
+		public void StopCoroutine(IEnumerator routine)
+		{
+			foreach (Coroutine co in m_lstCo) if (co.m_e == routine) co.m_bDone = true;
+			m_lstCo.RemoveAll(co => co.m_bDone);
+		}
+
 		public void StopAllCoroutines()
 		{
 			foreach (Coroutine co in m_lstCo) co.m_bDone = true;

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.WWW: a request sent to the game server stand-in at the setting GAME_SERVER (default
-// http://127.0.0.1:5080), keeping the path of the URL asked for (a POST: the game sends each with a body); it completes at once.
-// file:// URLs (the game's only requests without a body) read the local file; LoadFromCacheOrDownload gives a bundle whose
+// http://127.0.0.1:5080), keeping the path of the URL asked for (a POST when it has a body); it completes at once.
+// file:// URLs read the local file, other requests without a body are a GET; LoadFromCacheOrDownload gives a bundle whose
 // assets come from the host's table.
 using System;
 using System.Collections;
@@ -19,10 +19,14 @@ namespace UnityEngine
 		string m_sUrl;
 		AssetBundle m_ab;
 
-		/// <summary>A file:// URL: the local file's bytes.</summary>
+		/// <summary>A file:// URL: the local file's bytes; any other: a GET.</summary>
 		public WWW(string url)
 		{
 			m_sUrl = url;
+			if (!url.StartsWith("file://")) {
+				Send(new HttpRequestMessage(HttpMethod.Get, ServerUrl(url)));
+				return;
+			}
 			string sPath = url.Substring(7);
 			if (File.Exists(sPath)) m_arrBytes = File.ReadAllBytes(sPath);
 			else m_sError = "Couldn't open file " + sPath;
@@ -37,6 +41,11 @@ namespace UnityEngine
 				if (sKey.Equals("Content-Type", StringComparison.OrdinalIgnoreCase)) req.Content.Headers.TryAddWithoutValidation(sKey, sVal);
 				else req.Headers.TryAddWithoutValidation(sKey, sVal);
 			}
+			Send(req);
+		}
+
+		void Send(HttpRequestMessage req)
+		{
 			try {
 				using (HttpResponseMessage res = s_http.Send(req)) {
 					m_arrBytes = res.Content.ReadAsByteArrayAsync().Result;
@@ -68,6 +77,7 @@ namespace UnityEngine
 		public float progress { get { return 1f; } }
 		public string error { get { return m_sError; } }
 		public string text { get { return Encoding.UTF8.GetString(m_arrBytes); } }
+		public byte[] bytes { get { return m_arrBytes; } }
 		public AssetBundle assetBundle { get { return m_ab; } }
 
 		/// <summary>A blank placeholder named as the file (nothing is drawn).</summary>

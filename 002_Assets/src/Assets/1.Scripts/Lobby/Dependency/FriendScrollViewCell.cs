@@ -11,6 +11,7 @@ public class FriendAddMobbloCell : UIReuseScrollViewCell
 	Transform m_trnf;
 	Transform m_trnfBtnInvite;
 	int m_oldIndex = -1;
+	IEnumerator m_coLoad;
 #endregion
 
 #region mono methodeo
@@ -54,6 +55,8 @@ public class FriendAddMobbloCell : UIReuseScrollViewCell
 		m_trnfBtnInvite.GetComponent<UIButton>().isEnabled = true;
 		//texture start
 		string sUrl = frndVO["profile_image"].ToString();
+		if (m_coLoad != null)
+			StopCoroutine(m_coLoad);
 		if (sUrl == string.Empty || sUrl == "null")
 		{
 			m_trnf.Find("Img").gameObject.SetActive(true);
@@ -63,7 +66,8 @@ public class FriendAddMobbloCell : UIReuseScrollViewCell
 		{
 			m_trnf.Find("Img").gameObject.SetActive(false);
 			m_trnf.Find("Texture").gameObject.SetActive(true);
-			StartCoroutine(LoadImage(m_trnf.Find("Texture").GetComponent<UITexture>(), sUrl));
+			m_coLoad = LoadImage(m_trnf.Find("Texture").GetComponent<UITexture>(), sUrl);
+			StartCoroutine(m_coLoad);
 		}
 		//texture end
 
@@ -95,10 +99,11 @@ public class FriendAddMobbloCell : UIReuseScrollViewCell
 
 		if (bmp.error != null)
 		{
-			System.Net.WebClient client = new System.Net.WebClient();
-			client.DownloadFile(sUrl, Application.temporaryCachePath + "/" +sArrImg[sArrImg.Length - 1]);
-			bmp = new WWW("file://" + Application.temporaryCachePath + "/" +sArrImg[sArrImg.Length - 1]);
+			bmp = new WWW(sUrl);
 			yield return bmp;
+			if (bmp.error != null)
+				yield break;
+			System.IO.File.WriteAllBytes(Application.temporaryCachePath + "/" +sArrImg[sArrImg.Length - 1], bmp.bytes);
 		}
 		
 		uiTexure.mainTexture = bmp.texture;
@@ -151,6 +156,7 @@ public class FriendCell : UIReuseScrollViewCell
 	Transform m_trnfBtnVst;
 	Transform m_trnfBtnAdd;
 	int m_oldIndex = -1;
+	IEnumerator m_coLoad;
 
 	public static bool m_isRefresh =false;
 	#endregion
@@ -210,6 +216,8 @@ public class FriendCell : UIReuseScrollViewCell
 
 		//texture display
 		string sUrl = frndVO.ProfileImage;
+		if (m_coLoad != null)
+			StopCoroutine(m_coLoad);
 		if (sUrl == string.Empty || sUrl == "null")
 		{
 			m_trnf.Find("Img").gameObject.SetActive(true);
@@ -219,7 +227,8 @@ public class FriendCell : UIReuseScrollViewCell
 		{
 			m_trnf.Find("Img").gameObject.SetActive(false);
 			m_trnf.Find("Texture").gameObject.SetActive(true);
-			StartCoroutine(LoadImage(m_trnf.Find("Texture").GetComponent<UITexture>(), sUrl));
+			m_coLoad = LoadImage(m_trnf.Find("Texture").GetComponent<UITexture>(), sUrl);
+			StartCoroutine(m_coLoad);
 		}
 
 		
@@ -314,10 +323,11 @@ public class FriendCell : UIReuseScrollViewCell
 
 		if (bmp.error != null)
 		{
-			System.Net.WebClient client = new System.Net.WebClient();
-			client.DownloadFile(sUrl, Application.temporaryCachePath + "/" +sArrImg[sArrImg.Length - 1]);
-			bmp = new WWW("file://" + Application.temporaryCachePath + "/" +sArrImg[sArrImg.Length - 1]);
+			bmp = new WWW(sUrl);
 			yield return bmp;
+			if (bmp.error != null)
+				yield break;
+			System.IO.File.WriteAllBytes(Application.temporaryCachePath + "/" +sArrImg[sArrImg.Length - 1], bmp.bytes);
 		}
 		
 		uiTexure.mainTexture = bmp.texture;
@@ -372,6 +382,7 @@ public class FriendMobbloCell : UIReuseScrollViewCell
 	Transform m_trnfBtnVst;
 	Transform m_trnfBtn;
 	int m_oldIndex = -1;
+	IEnumerator m_coLoad;
 #endregion
 
 #region mono methodeo
@@ -418,6 +429,8 @@ public class FriendMobbloCell : UIReuseScrollViewCell
 		Debug.Log(frndVO["nickname"].ToString() + ": " + frndVO["send_time"].ToString() + ", " + frndVO["req_time"].ToString());
 		//texture start
 		string sUrl = frndVO["profile_image"].ToString();
+		if (m_coLoad != null)
+			StopCoroutine(m_coLoad);
 		if (sUrl == string.Empty || sUrl == "null")
 		{
 			m_trnf.Find("Img").gameObject.SetActive(true);
@@ -427,7 +440,8 @@ public class FriendMobbloCell : UIReuseScrollViewCell
 		{
 			m_trnf.Find("Img").gameObject.SetActive(false);
 			m_trnf.Find("Texture").gameObject.SetActive(true);
-			StartCoroutine(LoadImage(m_trnf.Find("Texture").GetComponent<UITexture>(), sUrl));
+			m_coLoad = LoadImage(m_trnf.Find("Texture").GetComponent<UITexture>(), sUrl);
+			StartCoroutine(m_coLoad);
 		}
 		//texture end
 		
@@ -459,10 +473,11 @@ public class FriendMobbloCell : UIReuseScrollViewCell
 		
 		if (bmp.error != null)
 		{
-			System.Net.WebClient client = new System.Net.WebClient();
-			client.DownloadFile(sUrl, Application.temporaryCachePath + "/" +sArrImg[sArrImg.Length - 1]);
-			bmp = new WWW("file://" + Application.temporaryCachePath + "/" +sArrImg[sArrImg.Length - 1]);
+			bmp = new WWW(sUrl);
 			yield return bmp;
+			if (bmp.error != null)
+				yield break;
+			System.IO.File.WriteAllBytes(Application.temporaryCachePath + "/" +sArrImg[sArrImg.Length - 1], bmp.bytes);
 		}
 		
 		uiTexure.mainTexture = bmp.texture;
