@@ -1173,6 +1173,14 @@ public class CUIController : MonoBehaviour
 						lblImg.text = string.Empty;
 					}
 					break;
+				case 20001:
+					uiSld.spriteName = "diamond";
+					lblImg.text = dropItemVO.ItemName + " " + dropItemVO.ItemCount;
+					break;
+				case 20002:
+					uiSld.spriteName = "wing";
+					lblImg.text = dropItemVO.ItemName + " " + dropItemVO.ItemCount;
+					break;
 			}
 		}	
 	}
