@@ -394,7 +394,7 @@ public class CSkillVO {
 	}
 
 	public CSkillVO Clone() {
-		return new CSkillVO(m_nSklCd, m_sSklNm, m_fSklAtkPt, m_fSklRng, m_fSklDmgRng, m_fClTm, m_sSklImg, m_sSklEff, m_sSklAtkdEff, m_sSklGrlAtkedEff, m_sSklPrjtlEff, m_sSklSndEff, m_sSklAtkdSndEff, m_sDes, m_sSklTyp, m_nEffTm, m_fIncRatio, m_sStat, m_sSklEff2, m_sSklEff2Obj, m_nSklEff2Pos, m_sDmgObj, m_fSklDelay, m_nSklCnt, m_fSklDur);
+		return new CSkillVO(m_nSklCd, m_sSklNm, m_fSklAtkPt, m_fSklRng, m_fSklDmgRng, m_fClDnTm, m_sSklImg, m_sSklEff, m_sSklAtkdEff, m_sSklGrlAtkedEff, m_sSklPrjtlEff, m_sSklSndEff, m_sSklAtkdSndEff, m_sDes, m_sSklTyp, m_nEffTm, m_fIncRatio, m_sStat, m_sSklEff2, m_sSklEff2Obj, m_nSklEff2Pos, m_sDmgObj, m_fSklDelay, m_nSklCnt, m_fSklDur);
 	}
 
 	public void Init() {
