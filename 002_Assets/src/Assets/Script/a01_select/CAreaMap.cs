@@ -1046,9 +1046,15 @@ public class CAreaMap : MonoBehaviour
 		yield return bmp;
 		
 		if ( bmp.error != null ) {
-			WebClient client = new WebClient();
+			bmp = new WWW(sUrl);
 			
-			client.DownloadFile(sUrl, Application.temporaryCachePath + "/" + sArrImg[sArrImg.Length - 1]);
+			yield return bmp;
+			
+			if ( bmp.error != null ) {
+				yield break;
+			}
+			
+			System.IO.File.WriteAllBytes(Application.temporaryCachePath + "/" + sArrImg[sArrImg.Length - 1], bmp.bytes);
 			
 			bmp = new WWW("file://" + Application.temporaryCachePath + "/" + sArrImg[sArrImg.Length - 1]);
 			
