@@ -397,6 +397,7 @@ public class CFreeMonster : CCharacter
         yield return new WaitForSeconds(0.1f);
 
         TweenPosition twPos = transform.GetComponent<TweenPosition>();
+        twPos.worldSpace = false;
         twPos.from = transform.localPosition;
         twPos.to = m_v3Init;
         twPos.duration = 2.0f;
@@ -1618,7 +1619,7 @@ public class CFreeMonster : CCharacter
         }
         else if (m_mon.SkillType == "A" || m_mon.SkillType == "T" || m_mon.SkillType == "S" || m_mon.SkillType == "D")
         {
-            Vector3 v3Trgt = m_trnfTarget.position;
+            Vector3 v3Trgt = m_v3TrgtPos;
 
             if (m_mon.SkillEffect2 != null)
             {
@@ -1646,7 +1647,7 @@ public class CFreeMonster : CCharacter
         yield return new WaitForSeconds(skillVO.SkillDelay);
         for (int i = 0; i < skillVO.SkillCount; i++)
         {
-            if (Vector3.Distance(m_v3TrgtPos, m_trnfTarget.position) <= skillVO.skillDamageRange + ReviseRange && m_mon.CurrentHealthPoint > 0)
+            if (Vector3.Distance(v3, m_trnfTarget.position) <= skillVO.skillDamageRange + ReviseRange && m_mon.CurrentHealthPoint > 0)
             {
                 m_trnfTarget.SendMessage("SkillDamaged",
                     new SkillAttackObject(gameObject, skillVO));
@@ -1661,7 +1662,7 @@ public class CFreeMonster : CCharacter
                 GameObject gmObjSmn = GameObject.FindWithTag("Summon");
                 if (gmObjSmn != null)
                 {
-                    if (UnityEngine.Vector3.Distance(m_v3TrgtPos, gmObjSmn.transform.position) <= m_mon.SkillDamageRange + ReviseRange && m_mon.CurrentHealthPoint > 0)
+                    if (UnityEngine.Vector3.Distance(v3, gmObjSmn.transform.position) <= m_mon.SkillDamageRange + ReviseRange && m_mon.CurrentHealthPoint > 0)
                     {
                         gmObjSmn.transform.SendMessage(
                            "SkillDamaged",
