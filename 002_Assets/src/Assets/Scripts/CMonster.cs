@@ -488,7 +488,7 @@ public class CMonster : CCharacter {
 			CMonster mon = obj.GetComponent<CMonster>();
 			if ( mon.type == "D" )
 			{
-				obj.SendMessage("DeadGuard", 100000);
+				obj.SendMessage("DeadGuard", 100000f);
 			}
 		}	
 	}
@@ -2035,7 +2035,7 @@ public class CMonster : CCharacter {
 		
 		int nChance = UnityEngine.Random.Range(1, nJwlPiecMinChance + nNmlRwdMinChance + 1);
 		Transform trnf = null;
-		if ( nJwlPiecMinChance <= nChance )
+		if ( nChance <= nJwlPiecMinChance )
 		{
 			int nCnt = m_mon.JewelPieceCount;
 			m_player.ReceiveRewardsJewel(nCnt);
