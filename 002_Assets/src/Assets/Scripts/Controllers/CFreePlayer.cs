@@ -99,6 +99,7 @@ public partial class CFreePlayer : CCharacter
 			case 10101 :
 				CGameProxy.Instance.GoldKey += nCnt;
 				CGameProxy.Instance.TermGoldKey += nCnt;
+				ts = m_uiLblDropGdKey.transform.parent.Find ("Sprite").GetComponent<TweenScale>();
 				sTxt = "[FFA200]Gold Key![-]";
 				break;
 	
@@ -106,6 +107,7 @@ public partial class CFreePlayer : CCharacter
 			case 10102 :
 				CGameProxy.Instance.SilverKey += nCnt;
 				CGameProxy.Instance.TermSilverKey += nCnt;
+				ts = m_uiLblDropSvKey.transform.parent.Find ("Sprite").GetComponent<TweenScale>();
 				sTxt = "[FFA200]Silver Key![-]";
 				break;
 			
@@ -113,6 +115,7 @@ public partial class CFreePlayer : CCharacter
 			case 10103:
 				CGameProxy.Instance.BronzeKey += nCnt;
 				CGameProxy.Instance.TermBronzeKey += nCnt;
+				ts = m_uiLblDropBrKey.transform.parent.Find ("Sprite").GetComponent<TweenScale>();
 				sTxt = "[FFA200]Bronze Key![-]";
 				break;
 		}
