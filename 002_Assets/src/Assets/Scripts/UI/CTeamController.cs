@@ -1880,7 +1880,7 @@ public class CTeamController : MonoBehaviour
         uiBtn = trnf.Find("ButtonYes").GetComponent<UIButton>();
         EventDelegate.Remove(uiBtn.onClick, this.ComposeHero);
 
-        this.m_nScene = 0;
+        this.m_nScene = 3;
     }
 
     public void ComposeHero()
@@ -1897,6 +1897,7 @@ public class CTeamController : MonoBehaviour
     {
         CGameProxy.Instance.ComposeHeroFinish -= this.ComposeHeroHandler;
         this.CloseConfirmComposeHero();
+        this.m_nScene = 99;
 
         this.StartCoroutine(this.DisplayComposeHeroResult(heroVO));
     }
@@ -2398,6 +2399,7 @@ public class CTeamController : MonoBehaviour
 
         if (nItemCd != this.m_nSelStoneCd) {
             this.Alert("ERROR");
+            this.m_sRslt = "E";
             return;
         }
 
@@ -2422,12 +2424,16 @@ public class CTeamController : MonoBehaviour
         while (true) {
             yield return new WaitForSeconds(0.02f);
             uiSprt.fillAmount += 0.04f;
-            if (uiSprt.fillAmount >= 1f) {
+            if (uiSprt.fillAmount >= 1f && this.m_sRslt != string.Empty) {
                 break;
             }
         }
 
         trnfPgrs.gameObject.SetActive(false);
+        if (this.m_sRslt == "E") {
+            this.StartCoroutine("SetEnableButton", trnf);
+            yield break;
+        }
         this.DisplayMakeStoneResult();
     }
 
