@@ -19,5 +19,6 @@ namespace UnityEngine
 		public void Stop() { m_bPlaying = false; }
 		public void Pause() { m_bPlaying = false; }
 		public void PlayOneShot(AudioClip clip) { }
+		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
 	}
 }

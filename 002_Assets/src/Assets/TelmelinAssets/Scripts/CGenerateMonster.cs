@@ -65,7 +65,7 @@ public class CGenerateMonster : MonoBehaviour {
 
 			}
 			
-			audio.PlayOneShot( m_au);
+			AudioSource.PlayClipAtPoint( m_au, this.transform.position);
 
 			// send message to controller
 			m_player.NotifyGeneratedMonster();
