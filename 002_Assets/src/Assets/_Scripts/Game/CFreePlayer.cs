@@ -270,6 +270,10 @@ public partial class CFreePlayer : CCharacter
             m_hero.AddHealthPoint((-1) * nDamage);
             DamageEffect(nDamage);
             DamageProcess();
+            if (m_bDead)
+            {
+                return;
+            }
 
             if (sklAtkObj.skillVO.skillType == "D")
             {
