@@ -34,6 +34,7 @@ public class CSectorController : MonoBehaviour
 	
 	void Init()
 	{		
+		m_bGen = true;
 		this.StartCoroutine("GenerateMonster");		
 	}	
 		
@@ -79,6 +80,11 @@ public class CSectorController : MonoBehaviour
 		}
 		
 		m_bGen = false;
+		if (m_nMonCnt == 0)
+		{
+			m_bGen = true;
+			this.StartCoroutine("StartMonsterGen", m_sectorVO.GetRandomRegenTime());
+		}
 		yield return null;
 	}
 
