@@ -186,6 +186,7 @@ public class CJewelController : MonoBehaviour
         if(nItemCd != m_nSelStoneCd)
         {
             Alert("ERROR");
+            m_sRslt = "E";
             return;
         }
 
@@ -213,7 +214,17 @@ public class CJewelController : MonoBehaviour
             }
         }
 
+        while(m_sRslt == string.Empty)
+        {
+            yield return null;
+        }
+
         trnfPgrs.gameObject.SetActive(false);
+        if(m_sRslt == "E")
+        {
+            StartCoroutine("SetEnableButton", trnf);
+            yield break;
+        }
         DisplayMakeStoneResult();
     }
 
