@@ -904,8 +904,11 @@ public class CFriendsController : MonoBehaviour
 		
 		if (bmp.error != null)
 		{
-			WebClient myWebClient = new WebClient ();
-			myWebClient.DownloadFile(sUrl, Application.temporaryCachePath + "/" + sArrImg[sArrImg.Length - 1]);
+			bmp = new WWW(sUrl);
+			yield return bmp;
+			if (bmp.error != null)
+				yield break;
+			System.IO.File.WriteAllBytes(Application.temporaryCachePath + "/" + sArrImg[sArrImg.Length - 1], bmp.bytes);
 			bmp = new WWW("file://" + Application.temporaryCachePath + "/" + sArrImg[sArrImg.Length - 1]);
 				
 			yield return bmp;

@@ -574,9 +574,13 @@ public class CMainController : MonoBehaviour {
 
 		if(bmp.error != null)
 		{
-			WebClient client = new WebClient();
+			bmp = new WWW(sUrl);
+			yield return bmp;
 
-			client.DownloadFile(sUrl, Application.temporaryCachePath + "/" + sArrImg[sArrImg.Length-1]);
+			if(bmp.error != null)
+				yield break;
+
+			System.IO.File.WriteAllBytes(Application.temporaryCachePath + "/" + sArrImg[sArrImg.Length-1], bmp.bytes);
 			
 			bmp = new WWW("file://" + Application.temporaryCachePath + "/" + sArrImg[sArrImg.Length-1]);
 			yield return bmp;

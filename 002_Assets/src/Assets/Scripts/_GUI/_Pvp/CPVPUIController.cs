@@ -334,8 +334,11 @@ public class CPVPUIController: MonoBehaviour {
 		WWW bmp = new WWW ("file://" + Application.temporaryCachePath + "/" + sArrImg [sArrImg.Length - 1]);
 		yield return bmp;
 		if (bmp.error != null) {
-			WebClient client = new WebClient ();
-			client.DownloadFile(sUrl, Application.temporaryCachePath + "/" + sArrImg [sArrImg.Length - 1]);
+			bmp = new WWW (sUrl);
+			yield return bmp;
+			if (bmp.error != null)
+				yield break;
+			System.IO.File.WriteAllBytes(Application.temporaryCachePath + "/" + sArrImg [sArrImg.Length - 1], bmp.bytes);
 
 			bmp = new WWW ("file://" + Application.temporaryCachePath + "/" + sArrImg [sArrImg.Length - 1]);
 			yield return bmp;
