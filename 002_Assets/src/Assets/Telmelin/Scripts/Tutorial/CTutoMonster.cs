@@ -1693,7 +1693,7 @@ public class CTutoMonster : CCharacter {
 		}
 		else if( m_mon.SkillType == "A" || m_mon.SkillType == "T" || m_mon.SkillType == "S"  || m_mon.SkillType == "D" )
 		{
-			Vector3 v3Trg = m_trnfTarget.position;
+			Vector3 v3Trg = m_v3TrgtPos;
 			
 			if( m_mon.SkillEffect2 != null )
 			{
@@ -1725,7 +1725,7 @@ public class CTutoMonster : CCharacter {
 		
 		for( int i = 0; i < oSkillVO.SkillCount; i ++ )
 		{		
-			if( Vector3.Distance( m_v3TrgtPos, m_trnfTarget.position ) <= oSkillVO.skillRange + ReviseRange )
+			if( Vector3.Distance( v3, m_trnfTarget.position ) <= oSkillVO.skillRange + ReviseRange )
 			{
 				if( m_mon.CurrentHealthPoint > 0 )
 				{
@@ -1744,7 +1744,7 @@ public class CTutoMonster : CCharacter {
 			{
 				GameObject gmObjSmn = GameObject.FindWithTag("Summon");
 				
-				if( gmObjSmn != null &&  Vector3.Distance( m_v3TrgtPos, gmObjSmn.transform.position ) <= m_mon.SkillRange + ReviseRange )
+				if( gmObjSmn != null &&  Vector3.Distance( v3, gmObjSmn.transform.position ) <= m_mon.SkillRange + ReviseRange )
 				{
 					if( m_mon.CurrentHealthPoint > 0 )
 					{
