@@ -453,6 +453,8 @@ public partial class CPlayer : CCharacter
 			DamageEffect(nDamage);
 			
 			DamageProcess();
+			if(m_bDead)
+				return;
 			
 			
 			

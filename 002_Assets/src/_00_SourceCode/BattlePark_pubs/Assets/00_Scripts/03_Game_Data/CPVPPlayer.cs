@@ -719,6 +719,8 @@ public class CPVPPlayer : CCharacter {
 		m_heroVO.AddHealthPoint ( -nDmg );
 		NumberEffect ( m_trnfDmgPrf, nDmg );
 		DamageProcess();
+		if ( m_bDead == true )
+			return;
 
 		if ( skill.skillType == "D" && Idx ( "ADS", skill.stat ) > -1 ) {
 			// 능력치 저하
