@@ -37,6 +37,7 @@ public partial class CGameProxy : MonoBehaviour {
 	void Awake()
 	{
 		DontDestroyOnLoad(transform.gameObject);
+		System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
 
 		m_teamList[0] = new CHeroVO[3];
 		m_teamList[1] = new CHeroVO[3];
