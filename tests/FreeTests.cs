@@ -48,12 +48,15 @@ public class FreeTests
 			play.SignIn();
 			Item(play, 10101)[2] = "0";
 			Item(play, 10201)[2] = "1";
+			foreach(string[] r in play.Server.State["scenedrops"].Where("MonType", "X")) r[1] = "10103";
 			Field(play);
 			Assert.Contains("Not enough Keys.", play.Do("click Key/Gold:10101", "wait 1", "show PanelAlert"));
 
 			string sEnd = play.Do("click Button230", "click OkButton", "wait 5", "click Panel/Auto", "wait 130", "click ButtonBattle", "wait 3", "show UI Root");
 			Assert.Contains("Label \"0/10\"", sEnd);
 			Assert.Contains("Not enough Time Zone Tickets.", sEnd);
+			Assert.True(int.Parse(Item(play, 10103)[2]) > 3);
+			Assert.DoesNotContain("Exception", play.Log.ToString());
 
 			Assert.Contains("Not enough Time Zone Tickets.", play.Do("click ButtonMap", "wait 5", "click DungeonBg/free", "wait 2", "click OkButton", "wait 3", "show PanelAlert"));
 			Assert.Equal("0", Item(play, 10201)[2]);

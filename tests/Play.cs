@@ -14,7 +14,8 @@ public sealed class Play : IDisposable
 	Process m_proc;
 	int m_nSync;
 
-	public Play(string sAccount = null)
+	/// <summary>sLocale: the device's locale (LC_ALL) the Player runs under.</summary>
+	public Play(string sAccount = null, string sLocale = null)
 	{
 		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
@@ -26,6 +27,7 @@ public sealed class Play : IDisposable
 		psi.RedirectStandardInput = psi.RedirectStandardOutput = psi.RedirectStandardError = true;
 		psi.StandardOutputEncoding = Encoding.UTF8;
 		psi.Environment["GAME_SERVER"] = Url;
+		if (sLocale != null) psi.Environment["LC_ALL"] = sLocale;
 		m_proc = Process.Start(psi);
 		m_proc.ErrorDataReceived += (s, e) => Log.Append(e.Data).Append('\n');
 		m_proc.BeginErrorReadLine();

@@ -19,6 +19,17 @@ public class StartTests
 	}
 
 	[Fact]
+	public void ADeviceWithCommaDecimalsSignsInAndReadsTheServersNumbers()
+	{
+		using(Play play = new Play(null, "fr_FR.UTF-8"))
+		{
+			play.SignIn();
+			Assert.Contains("Gold\n  Label \"50,000\"", play.Do("show TopUI/Gold"));
+			Assert.DoesNotContain("Exception", play.Log.ToString());
+		}
+	}
+
+	[Fact]
 	public void ALostConnectionResendsOnYesAndOnNoRestartsOrQuitsInIntro()
 	{
 		using(Play play = new Play())

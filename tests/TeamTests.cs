@@ -81,14 +81,32 @@ public class TeamTests
 		{
 			play.Do(Cell(play, "PanelView/Grid", 17), TEAM + "OpenCompose");
 			play.Do(Cell(play, "PanelComp/PanelView/Grid", 18), TEAM + "ConfirmComposeHero");
-			string sRslt = play.Do("click PanelAlert/Bg/Sprite/ButtonYes", "wait 2", "show PanelCompResult/Bg/Result/HeroBg", "show Charc Camera");
+			string sRslt = play.Do("click PanelAlert/Bg/Sprite/ButtonYes", "wait 2", TEAM + "ProcessBack", "wait 1", TEAM + "ProcessBack", "wait 2", "show PanelCompResult/Bg/Result/HeroBg", "show Charc Camera");
 
 			string[] hero = play.Server.State["heroes"].Rows.Find(r => r[0] == "1" && int.Parse(r[1]) > 20);
 			Assert.Contains("Nm \"[f7a60a]Lv1[-] " + hero[2] + "\"\n  S1\n  S2\n  S3\n  S4\n", sRslt);
 			Assert.Contains(Row(play, "characters", "CharNo", hero[11])[2] + "(Clone)", sRslt);
 			Assert.Null(Hero(play, 17));
 			Assert.Null(Hero(play, 18));
+			Assert.DoesNotContain("PanelCompResult", play.Do(TEAM + "CloseComposeResult", "wait 1", "show UI Root"));
 		}
+		using(Play play = Team())
+		{
+			play.Do(Cell(play, "PanelView/Grid", 17), TEAM + "OpenCompose");
+			play.Do(Cell(play, "PanelComp/PanelView/Grid", 18), TEAM + "ConfirmComposeHero");
+			string sBack = play.Do("click PanelAlert/Bg/Sprite/ButtonNo", TEAM + "ProcessBack", "wait 2", "show");
+			Assert.Contains("TeamController", sBack);
+			Assert.DoesNotContain("PanelComp", sBack);
+		}
+	}
+
+	/// <summary>Makes a stone by that click while the game server is down, then reconnects: the crystals panel and the alert after the late reply.</summary>
+	static string LateStone(Play play, string sClick)
+	{
+		play.Server.State.GameDown = true;
+		play.Do("wait 1", sClick, "wait 3");
+		play.Server.State.GameDown = false;
+		return play.Do("click ButtonYes", "wait 3", "show PanelJwlComp", "show PanelAlert");
 	}
 
 	[Fact]
@@ -118,6 +136,10 @@ public class TeamTests
 			string sMade = play.Do(TEAM + "OpenMakeStone", "click PanelJwlComp/PanelBg/JewelBg/Jwl00", "wait 1", "show PanelJwlComp");
 			Assert.Contains("Jwl00\n        Cnt \"(200 / 100)\"", sMade);
 			Assert.Matches(@"Circle\n        Success\n(.|\n)*Arr00[123]1", sMade);
+
+			string sLate = LateStone(play, "click PanelJwlComp/PanelBg/JewelBg/Jwl00");
+			Assert.Matches(@"Jwl00\n        Cnt ""\(100 / 100\)""(.|\n)*Circle\n        Success", sLate);
+			Assert.DoesNotContain("ERROR", sLate);
 		}
 	}
 
@@ -132,6 +154,10 @@ public class TeamTests
 			Assert.Matches(@"Jwl21\n        Failure|Jwl22\n        Circle\n        Success", sMade);
 			Assert.Contains("Not enough Crystals.", play.Do("wait 1", "click Jwl12", "show PanelAlert"));
 			Assert.Equal("1", Row(play, "inventory", "Acnt", 1, "ItemCd", 10012)[2]);
+
+			string sLate = LateStone(play, "click Jwl00");
+			Assert.Matches(@"Jwl00\n        Cnt ""\(200 / 100\)""(.|\n)*Circle\n        Success", sLate);
+			Assert.DoesNotContain("ERROR", sLate);
 		}
 	}
 
