@@ -57,18 +57,18 @@ public partial class CPlayer : CCharacter {
             if(actVO.SkillTime > 0 && m_hero.ActiveItemCoolTime < actVO.SkillTime) {
                 string effect = actVO.Effect;
                 if (effect != null) {
-                    if (lt == null) {
+                    if (m_dicEffectCase == null) {
                         var dictionary = new Dictionary<string, int>(5);
                         dictionary.Add("A", 0);
                         dictionary.Add("D", 1);
                         dictionary.Add("P", 2);
                         dictionary.Add("C", 3);
                         dictionary.Add("M", 4);
-                        lt = dictionary;
+                        m_dicEffectCase = dictionary;
                     }
 
                     int num2;
-                    if (lt.TryGetValue(effect, out num2)) {
+                    if (m_dicEffectCase.TryGetValue(effect, out num2)) {
                         switch (num2) {
                         case 0:
                             m_trnfActEff = Instantiate(actVO.ActiveEffect, transform.position, transform.rotation) as Transform;
@@ -123,17 +123,17 @@ public partial class CPlayer : CCharacter {
                     Transform trnfBuffEff = null;
                     string selStat = m_hero.GetStatByIndex(i);
                     if (selStat != null) {                                
-                        if (lu == null) {
+                        if (m_dicStatCase == null) {
                             var dictionary = new Dictionary<string, int>(4);
                             dictionary.Add("D", 0);
                             dictionary.Add("A", 1);
                             dictionary.Add("S", 2);
                             dictionary.Add("C", 3);
-                            lu = dictionary;
+                            m_dicStatCase = dictionary;
                         }
 
                         int num2;
-                        if (lu.TryGetValue(selStat, out num2)) {
+                        if (m_dicStatCase.TryGetValue(selStat, out num2)) {
                             switch (num2) {
                             case 0:
                                 if(m_hero.BuffDefence > 0.0) {
