@@ -1,4 +1,4 @@
-// J12–J14: the area map (CAreaMap on "UI Root Area") and the dungeon stages (CStageController, CPlayer, CMonster,
+// The area map (CAreaMap on "UI Root Area") and the dungeon stages (CStageController, CPlayer, CMonster,
 // CUIController …), through the Player against the server stand-in.
 using System;
 using Xunit;

@@ -1,4 +1,4 @@
-// J17: the free battle and key boxes (CAreaMap's field gate, CFreeStageController, CFreePlayer, CFreeMonster, CFreeUIController), through the Player against the server stand-in.
+// The free battle and key boxes (CAreaMap's field gate, CFreeStageController, CFreePlayer, CFreeMonster, CFreeUIController), through the Player against the server stand-in.
 using System.Text.RegularExpressions;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// J04–J11: the lobby "main" (CMainController on "UI Root Main", CMainSceneController), through the Player against the server stand-in.
+// The lobby "main" (CMainController on "UI Root Main", CMainSceneController), through the Player against the server stand-in.
 using Xunit;
 
 public class LobbyTests

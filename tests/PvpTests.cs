@@ -1,4 +1,4 @@
-// J16: the arena (CAreaMap's arena panel, CPVPStage, CPVPUIController, CPVPPlayer, CPVPEnemy), through the Player against the server stand-in.
+// The arena (CAreaMap's arena panel, CPVPStage, CPVPUIController, CPVPPlayer, CPVPEnemy), through the Player against the server stand-in.
 using System;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// J25–J28: the shop "shop" (CShopController, StoreKit) and the post box "post" (CPostBoxController, PostBoxCell), through the Player against the server stand-in.
+// The shop "shop" (CShopController, StoreKit) and the post box "post" (CPostBoxController, PostBoxCell), through the Player against the server stand-in.
 using System.Threading;
 using Xunit;
 

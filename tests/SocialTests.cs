@@ -1,4 +1,4 @@
-// J29–J32: the collection "illu", friends "friend", visits "visit" and achievements "achieve", through the Player against the server stand-in.
+// The collection "illu", friends "friend", visits "visit" and achievements "achieve", through the Player against the server stand-in.
 using Xunit;
 
 public class SocialTests

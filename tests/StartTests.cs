@@ -1,4 +1,4 @@
-// J01–J03: the start, sign-in, a lost connection and logging out, through the Player against the server stand-in.
+// The start, sign-in, a lost connection and logging out, through the Player against the server stand-in.
 using Xunit;
 
 public class StartTests

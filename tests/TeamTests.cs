@@ -1,4 +1,4 @@
-// J18–J24: the team screen "team" (CTeamController, TeamCell) and the crystals screen "jewel" (CJewelController), through the Player against the server stand-in.
+// The team screen "team" (CTeamController, TeamCell) and the crystals screen "jewel" (CJewelController), through the Player against the server stand-in.
 using System.Text.RegularExpressions;
 using Xunit;
 

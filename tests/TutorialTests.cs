@@ -1,4 +1,4 @@
-// J15: the tutorial of a new account (Tutorial "N"), through the Player against the server stand-in: the lessons of
+// The tutorial of a new account (Tutorial "N"), through the Player against the server stand-in: the lessons of
 // "a03_tutorial", the first dungeon its portal leads to, and back in "main" with the tutorial done.
 using Xunit;
 

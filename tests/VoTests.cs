@@ -1,5 +1,5 @@
-// The value-object rules the jobs rest on (battle stats J13, enchant J19, sell J21, active item J23, post box J28,
-// achievements J32), checked against values worked out by hand from the formulas in the VO files.
+// The value-object rules the jobs rest on (battle stats, enchant, sell, active item, post box,
+// achievements), checked against values worked out by hand from the formulas in the VO files.
 using System;
 using System.Globalization;
 using System.Reflection;
