@@ -1061,7 +1061,7 @@ public class CAreaMap : MonoBehaviour
 			yield return bmp;
 		} 
 		
-		uiTexure.mainTexture = (Texture)bmp.texture;
+		uiTexure.mainTexture = bmp.texture;
 	}
 	
 	public void CloseDungeonPopup()

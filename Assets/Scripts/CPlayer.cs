@@ -58,18 +58,17 @@ public partial class CPlayer : CCharacter {
                 string effect = actVO.Effect;
                 if (effect != null) {
                     if (m_dicEffectCase == null) {
-                        var dictionary = new Dictionary<string, int>(5);
-                        dictionary.Add("A", 0);
-                        dictionary.Add("D", 1);
-                        dictionary.Add("P", 2);
-                        dictionary.Add("C", 3);
-                        dictionary.Add("M", 4);
-                        m_dicEffectCase = dictionary;
+                        m_dicEffectCase = new Dictionary<string, int>(5);
+                        m_dicEffectCase.Add("A", 0);
+                        m_dicEffectCase.Add("D", 1);
+                        m_dicEffectCase.Add("P", 2);
+                        m_dicEffectCase.Add("C", 3);
+                        m_dicEffectCase.Add("M", 4);
                     }
 
-                    int num2;
-                    if (m_dicEffectCase.TryGetValue(effect, out num2)) {
-                        switch (num2) {
+                    int nCase;
+                    if (m_dicEffectCase.TryGetValue(effect, out nCase)) {
+                        switch (nCase) {
                         case 0:
                             m_trnfActEff = Instantiate(actVO.ActiveEffect, transform.position, transform.rotation) as Transform;
 						    m_trnfActEff.parent = m_trnfChar; 
@@ -124,17 +123,16 @@ public partial class CPlayer : CCharacter {
                     string selStat = m_hero.GetStatByIndex(i);
                     if (selStat != null) {                                
                         if (m_dicStatCase == null) {
-                            var dictionary = new Dictionary<string, int>(4);
-                            dictionary.Add("D", 0);
-                            dictionary.Add("A", 1);
-                            dictionary.Add("S", 2);
-                            dictionary.Add("C", 3);
-                            m_dicStatCase = dictionary;
+                            m_dicStatCase = new Dictionary<string, int>(4);
+                            m_dicStatCase.Add("D", 0);
+                            m_dicStatCase.Add("A", 1);
+                            m_dicStatCase.Add("S", 2);
+                            m_dicStatCase.Add("C", 3);
                         }
 
-                        int num2;
-                        if (m_dicStatCase.TryGetValue(selStat, out num2)) {
-                            switch (num2) {
+                        int nCase;
+                        if (m_dicStatCase.TryGetValue(selStat, out nCase)) {
+                            switch (nCase) {
                             case 0:
                                 if(m_hero.BuffDefence > 0.0) {
                                     if(m_hero.GetSkillCoolTimeByIndex(i) < m_hero.GetEffectTimeByIndex(i)) {
