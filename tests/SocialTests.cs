@@ -31,6 +31,7 @@ public class SocialTests
 	{
 		using(Play play = new Play())
 		{
+			foreach(string[] r in play.Server.State["friends"].Rows) r[4] = play.Url + "/img/" + r[1] + ".png";
 			play.SignIn();
 			play.Do("send UI Root GoFriends", "wait 2", "click TabButton1", "wait 2");
 			Assert.Contains("The Social Point has been sent.", play.Do("click Panel1/PanelView/Grid/FriendItem:0000/Button", "wait 2", "show PanelAlert"));
@@ -48,6 +49,7 @@ public class SocialTests
 
 			Assert.Contains("A friend has been added.", play.Do("click TabButton4", "wait 2", "click " + GRID4 + "FriendItem:0000/ButtonAdd", "wait 2", "show PanelAlert"));
 			Assert.Contains("Nicknm \"Lv7 Rival\"", play.Do("show Panel3"));
+			Assert.DoesNotContain("Exception", play.Log.ToString());
 		}
 	}
 
