@@ -29,8 +29,8 @@ namespace SolnoNex
         }
         #endregion
 
-        private string mGDKApiUrl = "http://api.sdk.gameportal.example/GDKApi.ashx";
-        private string mSDKApiUrl = "http://api.sdk.gameportal.example/SDKApi.ashx";
+        private string mGDKApiUrl = "https://api.sdk.gameportal.example/GDKApi.ashx";
+        private string mSDKApiUrl = "https://api.sdk.gameportal.example/SDKApi.ashx";
 
         /// <summary>
         /// 서버 요청 파라미터
@@ -110,7 +110,7 @@ namespace SolnoNex
                             Params("platform", "android");
 
                             setServerParams(sCmd);
-                            result = GetApiResult("http://api.gameportal.example/GDKApi.ashx");
+                            result = GetApiResult("https://api.gameportal.example/GDKApi.ashx");
 
                             if (isPreinput)
                             {
@@ -373,14 +373,14 @@ namespace SolnoNex
                 switch (mDicParam["type"].ToString())
                 {
                     case "LIVE": // 배포모드
-                        mGDKApiUrl = "http://api.gameportal.example/GDKApi.ashx";
-                        mSDKApiUrl = "http://api.gameportal.example/SDKApi.ashx";
+                        mGDKApiUrl = "https://api.gameportal.example/GDKApi.ashx";
+                        mSDKApiUrl = "https://api.gameportal.example/SDKApi.ashx";
                         break;
                     case "DEV": // 개발모드
                     case "STG": // 스테이지 모드
                     default: // 그 외의 환경변수(Type)인 경우 STG 모드로 셋팅
-                        mGDKApiUrl = "http://api.sdk.gameportal.example/GDKApi.ashx";
-                        mSDKApiUrl = "http://api.sdk.gameportal.example/SDKApi.ashx";
+                        mGDKApiUrl = "https://api.sdk.gameportal.example/GDKApi.ashx";
+                        mSDKApiUrl = "https://api.sdk.gameportal.example/SDKApi.ashx";
                         break;
                 }
             }
