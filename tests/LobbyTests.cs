@@ -114,6 +114,19 @@ public class LobbyTests
 	}
 
 	[Fact]
+	public void TheLobbysFreeBattleGateShowsTheFieldAndAKeyOpensABox()
+	{
+		using(Play play = new Play())
+		{
+			play.SignIn();
+			Assert.Contains("LocationLabel \"Flaris Plains\"", play.Do("send " + MAIN + " OpenFreeBattle", "wait 2", "show PanelField"));
+			Assert.Contains("Cnt \"0\"\n      Text \"Gold Key\"", play.Do("click Key/Gold:10101", "wait 3", "show PanelBoxReward"));
+			Assert.Equal("0", play.Server.State["inventory"].Find("Acnt", 1, "ItemCd", 10101)[2]);
+			Assert.DoesNotContain("Exception", play.Log.ToString());
+		}
+	}
+
+	[Fact]
 	public void PollingLightsANewPostAndScrollsAMessage()
 	{
 		using(Play play = new Play())

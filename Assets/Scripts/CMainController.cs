@@ -205,6 +205,8 @@ public class CMainController : MonoBehaviour {
 
 			CGameProxy.Instance.UpdMissionFinish += new CGameProxy.UpdMissionFinishDelegate(UpdMissionFinishHandler);
 			CGameProxy.Instance.UpdGuideFinish += new CGameProxy.UpdGuideFinishDelegate(UpdGuideFinishHandler);
+			CGameProxy.Instance.GetFreeBattleInfoFinish += new CGameProxy.GetFreeBattleInfoFinishDelegate(GetFreeBattleInfoFinishHandler);
+			CGameProxy.Instance.SelectKeyRewardFinish += new CGameProxy.SelectKeyRewardFinishDelegate(SelectKeyRewardFinishHandler);
 
 			UpdateResourceHandler();
 			CGameProxy.Instance.GetNewPost();
@@ -323,6 +325,8 @@ public class CMainController : MonoBehaviour {
 		if(CGameProxy.Instance != null)
 		{
 			CGameProxy.Instance.UpdGuideFinish -= new CGameProxy.UpdGuideFinishDelegate(UpdGuideFinishHandler);
+			CGameProxy.Instance.GetFreeBattleInfoFinish -= new CGameProxy.GetFreeBattleInfoFinishDelegate(GetFreeBattleInfoFinishHandler);
+			CGameProxy.Instance.SelectKeyRewardFinish -= new CGameProxy.SelectKeyRewardFinishDelegate(SelectKeyRewardFinishHandler);
 
 			CGameProxy.Instance.UpdMissionFinish -= new CGameProxy.UpdMissionFinishDelegate(UpdMissionFinishHandler);
 
@@ -1139,6 +1143,7 @@ public class CMainController : MonoBehaviour {
 			return;
 		}
 		m_nScene = 3;
+		CGameProxy.Instance.GetFreeBattleInfo(CGameProxy.Instance.CurrentAreaCode);
 	}
 
 	public void ConfirmTeam()
@@ -1176,7 +1181,7 @@ public class CMainController : MonoBehaviour {
 		m_nScene = 0;
 	}
 
-	void GetFreeBattleInfoFinishHandler()
+	void GetFreeBattleInfoFinishHandler(int nDiflty)
 	{
 		Transform trnfPnlFld = m_trnfRoot.Find("PanelField");
 		Transform trnfBg1 = trnfPnlFld.Find("Bg/MainSprite/SubBG1");
